@@ -1,0 +1,13 @@
+namespace bralaVo
+{
+    public class piConnectionAuto : piConnectionTCPIP
+    {
+        public piConnectionAuto()
+        {
+            return;
+        }
+    }
+
+        
+
+}

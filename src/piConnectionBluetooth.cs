@@ -1,0 +1,10 @@
+namespace bralaVo
+{
+    public class piConnectionBluetooth : piConnectionVirtualPort
+    {
+        public piConnectionBluetooth()
+        {
+            return;
+        }
+    }
+}

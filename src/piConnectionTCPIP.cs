@@ -1,0 +1,98 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing.Design;
+
+namespace bralaVo
+{
+    public class piConnectionTCPIP : piConnection
+    {
+
+        public const string ITEM_PORT = "Port";
+        private int _port;
+        [System.ComponentModel.DisplayName("Port")]
+        public int port
+        {
+            get
+            {
+                return _port;
+            }
+            set
+            {
+                _port = value;
+            }
+        }
+
+        private piSocket _tcpSocket;
+        private Object lockTcpSocket = new Object();
+        [System.ComponentModel.Browsable(false)]
+        public piSocket tcpSocket
+        {
+            get
+            {
+                lock (lockTcpSocket)
+                {
+                    return _tcpSocket;
+                }
+            }
+            set
+            {
+                lock (lockTcpSocket)
+                {
+                    _tcpSocket = value;
+                }
+            }
+        }
+
+        public override piComMessage checkMessage()
+        {
+            return tcpSocket.checkMessage();
+        }
+
+        public override piComMessage readMessage()
+        {
+            return tcpSocket.readMessage();
+        }
+
+        /* sendMessage attempts to send piCom message pcm to the connection.
+         *  - will return false if the socket is closed
+         */
+        public override bool sendMessage(piComMessage pcm)
+        {
+            if (tcpSocket.closed)
+            {
+                return false;
+            }
+            else
+            {
+                if (tcpSocket.sendMessage(pcm) == true)
+                {
+                    return true;
+                }
+                else return false;
+            }
+        }
+
+        public override void close()
+        {
+            if (tcpSocket.closed == false)
+            {
+                tcpSocket.close();
+            }
+        }
+
+        [System.ComponentModel.Browsable(false)]
+        public override bool connected
+        {
+            get
+            {
+                if (tcpSocket.closed) return false;
+                else return true;
+            }
+        }
+
+        public piConnectionTCPIP()
+        {
+            return;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace bralaVo
+{
+    public class piConnectionUSB : piConnectionVirtualPort
+    {
+        public piConnectionUSB()
+        {
+            return;
+        }
+    }
+}

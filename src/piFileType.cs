@@ -1,0 +1,104 @@
+/*
+ <item>
+    <type>filtered</type>
+	<files>
+	       <item>.lst</item>
+           <item>.xml</item>
+	</files>
+</item>
+ 
+ */
+using System;
+
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Xml;
+
+namespace bralaVo {
+    /////////////////////////////////////////////////
+    // base class
+
+    [TypeConverter(typeof(ExpandableObjectConverter))]
+    public class piFileType : piBaseObject {
+
+
+        /// <summary>
+        /// Display names returned by getAllTypes; they are compared with the stored fType text.
+        /// </summary>
+        public const string FILE_TYPE_ALL = "All";
+        public const string FILE_TYPE_FILTERED = "Filtered";
+
+        //-----------------
+        [Browsable(false)]
+        public string fType {
+            get { return _fType; }
+            set { _fType = value; }
+        }
+
+        public const string ITEM_FILE_TYPE = "fType";
+        string _fType;
+        //-----------------
+
+
+        //-------
+        public override string ToString() {
+            // Null when fType was never set, so the property grid shows an empty cell.
+            return fType;
+        }
+
+
+        //-------
+        // return an array of the names, with the current one selected
+        public static string[] getAllTypes() {
+
+            string[] names = new string[2];
+            names[0] = FILE_TYPE_ALL;
+            names[1] = FILE_TYPE_FILTERED;
+            return names;
+        }
+
+
+        //-------------
+        public override void ToXML(ref XmlDocument xd, ref XmlNode xnMain) {
+
+            // ITEM_FILE_EXT_FILTER comes from the base class; FromXML reads only elements with
+            // this name.
+            XmlNode xnDistance = xd.CreateElement(ITEM_FILE_EXT_FILTER);
+
+            xnDistance.appendChild(ref xd, ITEM_FILE_TYPE, fType);
+
+            xnMain.AppendChild(xnDistance);
+        }
+
+        //----------
+        public override void FromXML(XmlNode pxn) {
+
+            if (pxn != null) {
+
+                switch (pxn.Name) {
+
+                    case ITEM_FILE_EXT_FILTER: {
+
+                            foreach (XmlNode xn in pxn.ChildNodes) {
+
+                                switch (xn.Name) {
+
+                                    case ITEM_FILE_TYPE:    fType = xn.InnerText;    break;
+                                }
+                            }
+
+                        }   break;
+                }
+            }
+        }
+
+
+        //---------------
+        // filter the file list coards
+        public virtual void filter(ref String[] files) {
+            
+        }
+
+
+    }
+}
