@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+
+namespace bralaVo
+{
+    // placeholder: issue 3 fills this file
+    public class formGateway : Form { }
+}
