@@ -7,8 +7,7 @@ using System.Windows.Forms;
 namespace bralaVo
 {
     /// <summary>
-    /// Property-grid drop-down that shows "On"/"Off" but stores ARCHIVE_TYPE_ON or
-    /// ARCHIVE_TYPE_OFF.
+    /// Property-grid drop-down that shows "On"/"Off" and stores a piArchiveOn or a piArchiveOff.
     /// </summary>
     public class archiveTypeEditor : UITypeEditor
     {
@@ -31,7 +30,7 @@ namespace bralaVo
                         listBox.Items.Add(itm);
                     // Any value other than the on type, including null, preselects "Off" at index
                     // 1.
-                    if ((value as string) == piArchive.ARCHIVE_TYPE_ON)
+                    if (value is piArchive && ((piArchive)value).type == piArchive.ARCHIVE_TYPE_ON)
                         listBox.SelectedIndex = 0;
                     else
                         listBox.SelectedIndex = 1;
@@ -43,9 +42,9 @@ namespace bralaVo
                     if (listBox.SelectedItem != null && listBox.SelectedItem.ToString().Length > 0)
                     {
                         if (listBox.SelectedItem.ToString() == "On")
-                            return piArchive.ARCHIVE_TYPE_ON;
+                            return value is piArchiveOn ? value : new piArchiveOn();
                         else
-                            return piArchive.ARCHIVE_TYPE_OFF;
+                            return new piArchiveOff();
                     }
                 }
             }

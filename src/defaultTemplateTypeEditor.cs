@@ -9,7 +9,7 @@ namespace bralaVo
 {
 	/// <summary>
 	/// Property-grid drop-down editor that lists every .lst file found under the application's
-	/// startup folder and returns the full path of the one picked.
+	/// startup folder and returns the current device's template named by the full path of the one picked.
 	/// </summary>
 	public class defaultTemplateTypeEditor : UITypeEditor
 	{
@@ -57,13 +57,12 @@ namespace bralaVo
 
 				if (listBox.SelectedItem != null)
 				{
-					return listBox.SelectedItem.ToString();
+					return piTemplate.fromName(listBox.SelectedItem.ToString());
 				}
 			}
 
-			// Cancelling, or having no editor service, returns an empty string and replaces the
-			// previous value rather than keeping it.
-			return string.Empty;
+			// Cancelling, or having no editor service, keeps the previous value.
+			return value;
 		}
 
 		private void OnListBoxSelectedValueChanged(object sender, EventArgs e)

@@ -1,7 +1,83 @@
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace bralaVo
 {
-    // placeholder: issue 3 fills this file
-    public class formGateway : Form { }
+    /// <summary>
+    /// The window that shows the device's screen; shown or hidden by the Show Device Screen option.
+    /// </summary>
+    public class formGateway : Form
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        public formGateway()
+        {
+            InitializeComponent();
+            updateScreenSize();
+        }
+
+        /// <summary>
+        /// Sizes the screen from Settings.screenSize: 1, 1.5 or 2 times the base size.
+        /// </summary>
+        public void updateScreenSize()
+        {
+            if (Properties.Settings.Default.screenSize == 1)
+            {
+                Properties.Settings.Default.screenWidth = bralaVo.DEFAULT_SCREEN_WIDTH;
+                Properties.Settings.Default.screenHeight = bralaVo.DEFAULT_SCREEN_HEIGHT;
+            }
+
+            if (Properties.Settings.Default.screenSize == 2)
+            {
+                Properties.Settings.Default.screenWidth = (int)(bralaVo.DEFAULT_SCREEN_WIDTH * 1.5);
+                Properties.Settings.Default.screenHeight = (int)(bralaVo.DEFAULT_SCREEN_HEIGHT * 1.5);
+            }
+
+            if (Properties.Settings.Default.screenSize == 3)
+            {
+                Properties.Settings.Default.screenWidth = bralaVo.DEFAULT_SCREEN_WIDTH * 2;
+                Properties.Settings.Default.screenHeight = bralaVo.DEFAULT_SCREEN_HEIGHT * 2;
+            }
+
+            this.ClientSize = new Size(Properties.Settings.Default.screenWidth, Properties.Settings.Default.screenHeight);
+        }
+
+        private void formGateway_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            // closing by hand only hides it, so the option can show it again
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                Hide();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // formGateway
+            // 
+            this.AutoScaleDimensions = new SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(240, 400);
+            this.BackColor = Color.Black;
+            this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            this.Name = "formGateway";
+            this.ShowInTaskbar = false;
+            this.Text = "Device Screen";
+            this.FormClosing += new FormClosingEventHandler(this.formGateway_FormClosing);
+            this.ResumeLayout(false);
+        }
+    }
 }

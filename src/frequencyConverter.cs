@@ -42,15 +42,14 @@ namespace bralaVo {
 
             if (value is string) {
 
-                // Each accepted name is returned as a string, although the properties using this
-                // converter are ints, so turning the name into milliseconds must happen elsewhere.
+                // Each accepted name is returned as its period in milliseconds, the properties' unit.
                 switch (value as string) {
-                    case piFrequency.FREQUENCY_1HZ:     return piFrequency.FREQUENCY_1HZ;
-                    case piFrequency.FREQUENCY_10HZ:    return piFrequency.FREQUENCY_10HZ;
-                    case piFrequency.FREQUENCY_25HZ:    return piFrequency.FREQUENCY_25HZ;
-                    case piFrequency.FREQUENCY_50HZ:    return piFrequency.FREQUENCY_50HZ;
-                    case piFrequency.FREQUENCY_250HZ:   return piFrequency.FREQUENCY_250HZ;
-                    case piFrequency.FREQUENCY_500HZ:   return piFrequency.FREQUENCY_500HZ;
+                    case piFrequency.FREQUENCY_1HZ:     return 1000;
+                    case piFrequency.FREQUENCY_10HZ:    return 100;
+                    case piFrequency.FREQUENCY_25HZ:    return 40;
+                    case piFrequency.FREQUENCY_50HZ:    return 20;
+                    case piFrequency.FREQUENCY_250HZ:   return 4;
+                    case piFrequency.FREQUENCY_500HZ:   return 2;
                     default: break;
                 }
             }

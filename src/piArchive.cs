@@ -30,6 +30,18 @@ namespace bralaVo
             set { _type = value; }
         }
 
+        public static piArchive NO_ARCHIVE = new piArchiveOff();
+
+        public piArchive(bool on)
+        {
+            Name = type = on ? ARCHIVE_TYPE_ON : ARCHIVE_TYPE_OFF;
+        }
+
+        public override string ToString()
+        {
+            return type == ARCHIVE_TYPE_ON ? "On" : "Off";
+        }
+
         public static string[] getAllStates()
         {
             return new string[] { "On", "Off" };

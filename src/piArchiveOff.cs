@@ -9,6 +9,10 @@ namespace bralaVo
     /// </summary>
     public class piArchiveOff : piArchive
     {
+        public piArchiveOff() : base(false)
+        {
+        }
+
         public override string ToString()
         {
             return "Off";

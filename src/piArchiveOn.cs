@@ -37,8 +37,9 @@ namespace bralaVo
             get { return _time; }
             set { _time = value; }
         }
-        public piArchiveOn()
+        public piArchiveOn() : base(true)
         {
+            _when = WHEN_DAILY;
         }
 
         public override string ToString()

@@ -14,7 +14,7 @@ namespace bralaVo
     public class piBaseObject
     {
         public const string ITEM_NAME = "Name";
-        private string _name;
+        protected string _name;
 
         [Browsable(false)]
         public virtual string Name
@@ -23,6 +23,36 @@ namespace bralaVo
             set { _name = value; }
         }
         public const string ITEM_ID = "ID";
+
+        // element names of a device's XML (piDevice.ToXML / FromXML)
+        public const string ITEM_TYPE = "type";
+        public const string ITEM_IDENTITY = "identity";
+        public const string ITEM_DESCRIPTION = "description";
+        public const string ITEM_DEVICE_PROMPT = "devicePrompt";
+        public const string ITEM_MAC_ADDRESS = "macAddress";
+        public const string ITEM_IP_ADDRESS = "IPAddress";
+        public const string ITEM_HOPPER_TOKEN = "hopperToken";
+        public const string ITEM_ENCRYPT = "encrypt";
+        public const string ITEM_USER_NAME = "userName";
+        public const string ITEM_PASSWORD = "password";
+        public const string ITEM_IP_PORT = "IPPort";
+        public const string ITEM_PHONE_NUM = "phoneNum";
+        public const string ITEM_AIR_NUM = "airNum";
+        public const string ITEM_COM_PORT = "comPort";
+        public const string ITEM_BAUD_RATE = "baudRate";
+        public const string ITEM_PARITY = "parity";
+        public const string ITEM_DATA_BITS = "dataBits";
+        public const string ITEM_STOP_BITS = "stopBits";
+        public const string ITEM_HAND_SHAKE = "handshake";
+        public const string ITEM_HUB_NAME = "hubName";
+        public const string ITEM_HUB_PORT = "hubPort";
+        public const string ITEM_PROCESS_ID = "processID";
+        public const string ITEM_DATASOURCE = "dataSource";
+        public const string ITEM_DEVICE_TYPE_ID = "deviceTypeID";
+        public const string ITEM_ENABLED = "Enabled";
+        public const string ITEM_DEFAULT_TEMPLATE_ID = "defaultTemplateID";
+        public const string ITEM_ARCHIVE_ENABLED = "archive";
+        public const string ITEM_PROCESS_CONFIG_NAME = "processConfigName";
         private string _objectType;
 
         [Browsable(false)]

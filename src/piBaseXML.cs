@@ -22,6 +22,11 @@ namespace bralaVo
         {
         }
 
+        public piBaseXML(string objectType)
+        {
+            this.objectType = objectType;
+        }
+
 
         //support functions to add items to an XML object
         public XmlNode addItem(ref XmlDocument xd, ref XmlNode xnMain, String item, String value)

@@ -94,5 +94,52 @@ namespace bralaVo
             lock (lockData)
                 data.AddRange(ba);
         }
+
+        #region Socket frame reading
+        // piSocket's frame: the header byte at 0, the members from INDEX_MEMBERS, the sum and the
+        // xor of the members (4 bytes each, high byte first) at INDEX_SUM and INDEX_XOR.
+        public readonly uint INDEX_MEMBERS = 20;
+        public readonly uint INDEX_SUM = 11;
+        public readonly uint INDEX_XOR = 15;
+
+        public object lockBuffer
+        {
+            get { return lockData; }
+        }
+
+        /// <summary>
+        /// The unread bytes as an array; read bytes are removed, so they start at readOff 0.
+        /// </summary>
+        public byte[] buffer
+        {
+            get
+            {
+                lock (lockData)
+                    return data.ToArray();
+            }
+        }
+
+        public uint readOff
+        {
+            get { return 0; }
+        }
+
+        public uint size
+        {
+            get { return (uint)count; }
+        }
+
+        public void readBytes(uint length)
+        {
+            lock (lockData)
+                data.RemoveRange(0, (int)Math.Min(length, (uint)data.Count));
+        }
+
+        public void writeToBuffer(byte[] ba, int offset, int length)
+        {
+            lock (lockData)
+                data.AddRange(new ArraySegment<byte>(ba, offset, length));
+        }
+        #endregion
     }
 }

@@ -36,6 +36,44 @@ namespace bralaVo
         public const int    mTypeLength = 2;
         public const int    mPayloadChecksumLength = 4;
 
+        // piSocket's frame (TCP/IP): header byte, 5 bytes, member length (4 bytes, high first),
+        // type, sum and xor of the members, the members from byte 20, then 4 closing bytes.
+        public const byte cmdHeader = 0x01;
+        public const byte cmdMemberDelim = 0x1F;
+        public const int cmdFrameLength = 24;
+        public const int cmdMembersOffs = 20;
+        public const int cmdTypeOffs = 10;
+
+        public enum Ids
+        {
+            ID_SAVE_REQUEST = (int)PIM.SET_FILE,
+            ID_DATA_INYO = (int)PIM.DB_FROM_DEVICE
+        }
+
+        // the message types on the wire; the codes are PIM's, kinds PIM has no code for take
+        // the next free numbers
+        public class MessageType
+        {
+            public const ushort NEW_DEVICE = (ushort)PIM.NEW_CLIENT;
+            public const ushort ACK = (ushort)PIM.ACK_OK;
+            public const ushort HEARTBEAT = (ushort)PIM.KEEP_ALIVE;
+            public const ushort SEND_XML_VIA_ORDER = (ushort)PIM.DEVICE_PUSH_XML;
+            public const ushort PING_DEVICE = (ushort)PIM.PING;
+            public const ushort DEVICE_READY = (ushort)PIM.DEVICE_COMMS_READY;
+            public const ushort GET_SLIDE_COUNT = (ushort)PIM.GET_QUE_COUNT;
+            public const ushort CLOSE_CONNECTION = (ushort)PIM.CLOSE_CONNECTION;
+            public const ushort TEST_DEVICE = 46;
+            public const ushort DEVICE_DISCONNECTED = 47;
+        }
+
+        // ACK contents and the acceptResult they give
+        public const string ACCEPT = "ACCEPT";
+        public const string REJECT = "REJECT";
+        public const string HOLD_OFF_DATA_ENABLED = "HOLD_OFF_DATA_ENABLED";
+        public const string HOLD_OFF_DATA_DISABLED = "HOLD_OFF_DATA_DISABLED";
+        public const int ACCEPTED = 1;
+        public const int REJECTED = 2;
+
         
 
         private ushort _type;
@@ -46,6 +84,36 @@ namespace bralaVo
         }
         
         private byte[] payload;
+
+        public ushort pcType
+        {
+            get { return _type; }
+        }
+
+        public string content
+        {
+            get { return Encoding.ASCII.GetString(payload); }
+        }
+
+        public string messageText
+        {
+            get { return content; }
+        }
+
+        public byte getMessageType()
+        {
+            return (byte)_type;
+        }
+
+        public int getMessageLength()
+        {
+            return payloadLength;
+        }
+
+        public byte[] toByteArray()
+        {
+            return (byte[])payload.Clone();
+        }
 
         public byte[] getProperty(byte propID, int _index = 0)
         {
@@ -341,6 +409,14 @@ namespace bralaVo
             this.payload = new byte[0];
         }
 
+        // from a whole piSocket frame of length bytes
+        public piComMessage(int length, byte[] frame)
+        {
+            this._type = frame[cmdTypeOffs];
+            this.payload = new byte[length - cmdFrameLength];
+            Array.Copy(frame, cmdMembersOffs, payload, 0, payload.Length);
+        }
+
 
         enum CFM_MODE { PREAMBLE_START, PREAMBLE, HEADER, PAYLOAD, QUIT }
 
@@ -350,14 +426,14 @@ namespace bralaVo
         //
         public static piComMessage checkForMessage(ref piBuffer rbuf)
         {
-            int rbufl = rbuf.length;
+            int rbufl = rbuf.count;
             int preambleOffs = mPreambleOffs;
 
-            if (rbufl < 19) return null;
+            if (rbufl < 18) return null;
 
             unsafe
             {
-                fixed (byte* ptr = &rbuf.data[0])
+                fixed (byte* ptr = &rbuf.getData(0, rbufl)[0])
                 {
                     byte* startp = ptr;
                     byte* endp = ptr + rbufl ;
@@ -491,6 +567,11 @@ namespace bralaVo
 
         private static Object lockMessages = new Object();
 
+        public void append(piComMessage pcm)
+        {
+            add(pcm);
+        }
+
         public void add(piComMessage pcm)
         {
             lock (lockMessages)
@@ -513,6 +594,17 @@ namespace bralaVo
             return null;
         }
 
+        // both take the first message off the buffer
+        public piComMessage checkForMessage()
+        {
+            return get();
+        }
+
+        public piComMessage readCommand()
+        {
+            return get();
+        }
+
         public void clear()
         {
             lock (lockMessages)
@@ -526,6 +618,19 @@ namespace bralaVo
             return messages.Count;
         }
 
+        public int size
+        {
+            get { return count(); }
+        }
+
+        public piComMessageBuffer(int capacity)
+        {
+            lock (lockMessages)
+            {
+                messages = new List<piComMessage>(capacity);
+            }
+        }
+
         public piComMessageBuffer()
         {
             lock (lockMessages)
@@ -534,5 +639,45 @@ namespace bralaVo
             }
         }
 
+    }
+
+    public class byteUtils
+    {
+        // a followed by the first length bytes of b
+        public static byte[] appendArray(byte[] a, byte[] b, int length)
+        {
+            if (a == null) a = new byte[0];
+            byte[] ret = new byte[a.Length + length];
+            Array.Copy(a, ret, a.Length);
+            Array.Copy(b, 0, ret, a.Length, length);
+            return ret;
+        }
+    }
+
+    public class piChecksumUtils
+    {
+        // the header checksum: the bytes added up, modulo 256
+        public static byte getByteChecksum(ref byte[] data)
+        {
+            byte cs = 0;
+            foreach (byte b in data) cs += b;
+            return cs;
+        }
+
+        public static unsafe byte getByteChecksumPtr(byte* p, int length)
+        {
+            byte cs = 0;
+            for (int i = 0; i < length; i++) cs += p[i];
+            return cs;
+        }
+
+        // the payload checksum: each byte times its position (from 1), added up
+        public static int indexedChecksum(ref byte[] data)
+        {
+            int cs = 0;
+            if (data != null)
+                for (int i = 0; i < data.Length; i++) cs += (i + 1) * data[i];
+            return cs;
+        }
     }
 }

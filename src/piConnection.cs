@@ -20,6 +20,53 @@ namespace bralaVo
         public const string CT_USB = "USB";
         public const string CT_BLUETOOTH = "Bluetooth";
 
+        // a device's connection by its type name: a piConnection and its name convert both ways,
+        // so these serve as switch constants and as connections
+        public const string COM_PORT = "COMPort";
+        public const string NONE = "None";
+        public const string AUTO = CT_AUTO;
+
+        public static implicit operator string(piConnection pc)
+        {
+            return (pc == null) ? null : pc.connectionType;
+        }
+
+        public static implicit operator piConnection(string name)
+        {
+            return fromName(name);
+        }
+
+        // makes the connection class of that type
+        public static piConnection fromName(string name)
+        {
+            piConnection pc;
+
+            switch (name)
+            {
+                case CT_FIXED_TCPIP:
+                    pc = new piConnectionFixedTCPIP();
+                    break;
+                case CT_AUTO:
+                    pc = new piConnectionAuto();
+                    break;
+                case CT_USB:
+                    pc = new piConnectionUSB();
+                    break;
+                case CT_BLUETOOTH:
+                    pc = new piConnectionBluetooth();
+                    break;
+                case COM_PORT:
+                    pc = new piConnectionVirtualPort();
+                    break;
+                default:
+                    pc = new piConnection();
+                    break;
+            }
+
+            pc.Name = pc.connectionType = name;
+            return pc;
+        }
+
         private Object lockReadError=new Object();
         private bool _readError = false;
         [Browsable(false)]
@@ -85,6 +132,10 @@ namespace bralaVo
         public piConnection()
         {
             return;
+        }
+        public piConnection(string type)
+        {
+            Name = connectionType = type;
         }
         public piConnection(string type, ref piDevice parentDevice)
         {
@@ -182,7 +233,7 @@ namespace bralaVo
                 if (lb.SelectedItem == null)
                     return value;
                 else
-                    return lb.SelectedItem;
+                    return piConnection.fromName((string)lb.SelectedItem);
             }
             return value;
         }

@@ -7,6 +7,7 @@ namespace bralaVo
 {
     public class piConnectionFixedTCPIP : piConnectionTCPIP
     {
+        public const string THIS_OBJECT_NAME = "connection";
         public const string ITEM_IP_ADDRESS = "IPAddress";
         private string _ipAddress;
         [System.ComponentModel.DisplayName("IP Address")]

@@ -45,12 +45,12 @@ namespace bralaVo
 
         public override piComMessage checkMessage()
         {
-            return tcpSocket.checkMessage();
+            return tcpSocket.checkForMessage();
         }
 
         public override piComMessage readMessage()
         {
-            return tcpSocket.readMessage();
+            return tcpSocket.checkForMessage();
         }
 
         /* sendMessage attempts to send piCom message pcm to the connection.
@@ -58,25 +58,22 @@ namespace bralaVo
          */
         public override bool sendMessage(piComMessage pcm)
         {
-            if (tcpSocket.closed)
+            if (!tcpSocket.Connected)
             {
                 return false;
             }
             else
             {
-                if (tcpSocket.sendMessage(pcm) == true)
-                {
-                    return true;
-                }
-                else return false;
+                tcpSocket.sendCommand(pcm);
+                return true;
             }
         }
 
         public override void close()
         {
-            if (tcpSocket.closed == false)
+            if (tcpSocket.Connected)
             {
-                tcpSocket.close();
+                tcpSocket.Close();
             }
         }
 
@@ -85,7 +82,7 @@ namespace bralaVo
         {
             get
             {
-                if (tcpSocket.closed) return false;
+                if (!tcpSocket.Connected) return false;
                 else return true;
             }
         }

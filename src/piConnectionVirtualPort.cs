@@ -7,6 +7,7 @@ namespace bralaVo
 {
     public class piConnectionVirtualPort : piConnection
     {
+        public const string THIS_OBJECT_NAME = "connection";
         public const string ITEM_VIRTUAL_PORT = "VirtualPort";
         private string _comPort;
         [System.ComponentModel.DisplayName("VirtualPort")]
@@ -22,7 +23,18 @@ namespace bralaVo
             }
         }
 
-        private SerialPort sp;
+        private piComPort sp;
+
+        // the port opens on first use, 9600 8N1
+        private piComPort port
+        {
+            get
+            {
+                if (sp == null || sp.IsOpen == false)
+                    sp = new piComPort(comPort, piConstants.BAUD_9600, Parity.None, 8, StopBits.One, Handshake.None);
+                return sp;
+            }
+        }
 
         public override void ToXML(ref XmlDocument xd, ref XmlNode xnMain)
         {
@@ -57,19 +69,28 @@ namespace bralaVo
 
         public override piComMessage checkMessage()
         {
-            return null;
+            return port.checkMessage();
         }
 
         public override piComMessage readMessage()
         {
-            return null;
+            return port.readMessage();
         }
 
         /* sendMessage attempts to send piCom message pcm to the connection.
          */
         public override bool sendMessage(piComMessage pcm)
         {
-            return false;
+            try
+            {
+                port.write(pcm.data);
+            }
+            catch (System.Exception)
+            {
+                writeError = true;
+                return false;
+            }
+            return true;
         }
 
         public override void close()
@@ -83,7 +104,7 @@ namespace bralaVo
         {
             get
             {
-                return false;
+                return sp != null && sp.IsOpen;
             }
         }
 
@@ -92,7 +113,7 @@ namespace bralaVo
         {
             get
             {
-                return 0;
+                return (sp == null) ? 0 : sp.bytesAvailable;
             }
         }
 

@@ -11,6 +11,27 @@ namespace bralaVo
     {
         public List<piDataBubbleItem> items;
 
+        #region Record
+        // one row of the Database screen's tables: the DB_ and DB_O_ columns
+        public string AssetID;
+        public string WONumber;
+        public string WOActionCode;
+        public string WOActionDescription;
+        public string WOActionR1;
+        public string WOActionR2;
+        public string WOStatus;
+        public string User;
+        public string Location;
+        public string Device;
+        public string Mode;
+        public DateTime TimeStart;
+        public DateTime TimeEnd;
+        public TimeSpan TimeTotal;
+        public int Sync;
+        public int index;
+        public piDataBubbleOO OO = new piDataBubbleOO();
+        #endregion
+
         public void fromByteArray(byte[] b, ushort length)
         {
             items = new List<piDataBubbleItem>();
@@ -74,6 +95,14 @@ namespace bralaVo
             items = new List<piDataBubbleItem>();
             return;
         }
+    }
+
+    public class piDataBubbleOO
+    {
+        public string WOStatus;
+        public string User;
+        public string Location;
+        public string Mode;
     }
 
     public class piDataBubbleItem

@@ -113,6 +113,72 @@ namespace bralaVo
             return;
         }
 
+        /* the same, for the file last handed on by onInputFile */
+        public void handleFileAccept(int acceptResult)
+        {
+            handleFileAccept(acceptResult, pendingFile, inputID);
+        }
+        public static class acceptResultType
+        {
+            public const int REJECTED = 0;
+            public const int ACCEPTED = 1;
+            public const int PENDING = 2;
+        }
+
+        #region Handing on
+        public enum journalingType { OFF, ACCEPTED, ALL };
+        public enum journalActionType { none, accepted, all };
+
+        public Logger log = new Logger();
+        public piMetrics metrics = new piMetrics();
+
+        private journalingType _journaling = journalingType.OFF;
+        [DisplayName("Journaling")]
+        public journalingType journaling
+        {
+            get { return _journaling; }
+            set { _journaling = value; }
+        }
+        private string _journalPath = "";
+        [DisplayName("Journal File")]
+        public string journalPath
+        {
+            get { return _journalPath; }
+            set { _journalPath = value; }
+        }
+        /* polls a batch must stay the same before it is taken: the cache directories' Stable Count */
+        [Browsable(false)]
+        public int waitForStable
+        {
+            get { return piEnvironment.environment.stableCount; }
+        }
+
+        /* set by whatever takes this source's files: it gets each file's id and data and gives back a
+        *  package with the accept result; with none set no package comes back and the file stays pending.
+        */
+        public Func<string, object, piPackage> fileHandler;
+        private string inputID = "";
+
+        protected piPackage onInputFile(string id, object data)
+        {
+            inputID = id;
+            piPackage pkg = (fileHandler != null) ? fileHandler(id, data) : null;
+            if (pkg != null)
+                pkg.id = id;
+            return pkg;
+        }
+        /* a file waiting on the output side ("" when there is none) */
+        protected virtual void onOutputFile(string id)
+        {
+            if (id != "")
+                log.addDebug("output waiting: " + id);
+        }
+        /* hands a package's output to the output side; the base has none */
+        protected virtual void generateOutput(piPackage pkg)
+        {
+        }
+        #endregion
+
         /* when we have sent all the data we have waiting to go on the input directory, clear the Gateway's 
         *  pending data buffer.
         */
@@ -157,6 +223,22 @@ namespace bralaVo
         {
             insertData = new List<byte[]>();
         }
+
+        /* from a device's dataSource element: its type, then whatever FromXML reads */
+        public piDataSource(XmlNode pxn) : this()
+        {
+            type = pxn[ITEM_DATA_SOURCE_TYPE].InnerText;
+            FromXML(pxn);
+        }
+
+        /* the translator this source's data goes through */
+        private piTranslator _translator;
+        [Browsable(false)]
+        public piTranslator translator
+        {
+            get { return _translator; }
+            set { _translator = value; }
+        }
     }
 
     // The dataSourceTypeEditor is used in the protocol setup window by both translators and
@@ -180,13 +262,13 @@ namespace bralaVo
                 lb.Items.Add(piDataSource.DATA_SOURCE_CACHE_DIRECTORY);
                 lb.Items.Add(piDataSource.DATA_SOURCE_TCPIP);
 
-                if (!value.Equals("unknown")) lb.SelectedItem = value;
+                if (value != null) lb.SelectedItem = value;
                 _editorService.DropDownControl(lb);
 
                 if (lb.SelectedItem == null)
                     return value;
                 else
-                    return lb.SelectedItem;
+                    return lb.SelectedItem.Equals(piDataSource.DATA_SOURCE_TCPIP) ? (piDataSource)new piDataSourceTCPIP() : new piDataSourceCacheDirectory();
 
             }
             return value;

@@ -178,9 +178,9 @@ namespace bralaVo
         {
             base.FromXML(pxn);
             cacheDirectory = Utilities.getString(pxn, ITEM_CACHE_DIRECTORY, cacheDirectory);
-            // Enum.Parse throws if the stored text is not a piFileType name. A missing element
+            // Parse throws if the stored text is not a piFileType name. A missing element
             // falls back to the current value.
-            fileType = (piFileType)Enum.Parse(typeof(piFileType), Utilities.getString(pxn, ITEM_FILE_TYPE, fileType.ToString()));
+            fileType = piFileType.Parse(Utilities.getString(pxn, ITEM_FILE_TYPE, fileType.ToString()));
         }
         #endregion
         #endregion
@@ -191,7 +191,7 @@ namespace bralaVo
         public override void clearPendingData()
         {
             if (exists)
-                outputFiles.PendingClear();
+                outputFiles.clearPending();
         }
 
         public override void checkInput(string id)
@@ -200,7 +200,8 @@ namespace bralaVo
         }
         public override byte[] checkOutput(string id)
         {
-            manageOutput(id);
+            if (exists)
+                manageOutput(id);
             return null;
         }
         /// <summary>
@@ -329,12 +330,10 @@ namespace bralaVo
                 {
                     // Search if there are more than one input file
                     log.addDebug("createInputBatch() - check " + infn);
-                    // Once any other ".id" file is present, newBatch is false for every file. That
-                    // means a batch forms only when exactly one ".id" file is there.
+                    // Other ".id" files are only logged; they join the same batch.
                     if (infn != fn)
                     {
                         log.addDebug("createInputBatch() - There is another entry in list: " + infn);
-                        newBatch = false;
                     }
                 }
                 // The prefix search removes 4 more characters. If the stem is shorter than that,
@@ -484,6 +483,19 @@ namespace bralaVo
 
             log.addTraceEnd(!stopLogging);
         }
+        /// <summary>
+        /// A package's output goes to the output folder as its id's ".id" file.
+        /// </summary>
+        protected override void generateOutput(piPackage pkg)
+        {
+            if (pkg.output == null)
+                return;
+            string fn = Path.Combine(outputFiles.directory, pkg.id + piCacheFiles.EXT_ID);
+            if (pkg.output is byte[])
+                File.WriteAllBytes(fn, (byte[])pkg.output);
+            else
+                File.WriteAllText(fn, pkg.output.ToString());
+        }
         #endregion
         #region File manage
         public override void handleFileAccept(int acceptResult, string fname, string id)
@@ -522,22 +534,21 @@ namespace bralaVo
         }
 
         /// <summary>
-        /// The returned value is parsed as a piFileType name. Enum.Parse throws if "ASCII" or
-        /// "Unicode" is not a member.
+        /// The returned value is parsed as a piFileType name.
         /// </summary>
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             _editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
             ListBox list = new ListBox();
-            list.Items.Add("ASCII");
-            list.Items.Add("Unicode");
+            list.Items.Add(piFileType.TEXT.fType);
+            list.Items.Add(piFileType.BINARY.fType);
             list.SelectionMode = SelectionMode.One;
             // Closes the drop-down as soon as an item is chosen, so a single click picks a value.
             list.SelectedValueChanged += OnListBoxSelectedValueChanged;
             _editorService.DropDownControl(list);
             if (list.SelectedItem != null)
             {
-                value = (piFileType)Enum.Parse(typeof(piFileType), (string)list.SelectedItem);
+                value = piFileType.Parse((string)list.SelectedItem);
             }
             return value;
         }

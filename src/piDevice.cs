@@ -982,7 +982,7 @@ namespace bralaVo
             orderedXMLs = new List<piXMLOrder>();
         }
 
-        public piDevice(string _connectionType)
+        public piDevice(string _connectionType) : this()
         {
             defaultTemplate = piTemplate.NO_TEMPLATE;
 
@@ -1341,11 +1341,10 @@ namespace bralaVo
 
             try
             {
-                while (!quit)
+                while (true)
                 {
-                    // This inner loop only repeats while quit is set, so after a close request it
-                    // keeps draining one queued message every LOOP_TIMEOUT ms until quit is
-                    // cleared, and the state machine below is not reached during that time.
+                    // One look at the queue's head per pass; a close request (quit) goes on
+                    // through CLOSE to EXIT, which returns.
                     do
                     {
                         // service the incoming message queue aND set the 
@@ -1360,7 +1359,7 @@ namespace bralaVo
                             handleIncomingMessage(pcm);
                         }
 
-                    } while (quit);
+                    } while (false);
 
                     // The mode is read once before the quit check, so on this pass the switch
                     // still runs the old state even when mode has just been set to CLOSE; CLOSE is
@@ -1628,11 +1627,12 @@ namespace bralaVo
 
                     }
 
-                    // has user asked us to shutdown?
+                    // has user asked us to shutdown? then CLOSE comes next; an EXIT or a keep-alive
+                    // wait set above is likewise handled on the next pass as it is
 
-                    if (quit == true)
+                    if (quit == true || mode == (int)MODE.EXIT || mode == (int)MODE.WAIT_RX_KEEP_ALIVE_ACK)
                     {
-                        break;
+                        continue;
                     }
 
                     // is there info to be sent?

@@ -336,8 +336,15 @@ namespace bralaVo {
         #endregion Keyboard Wedge
 
         public piEnvironment() {
-            
+            _laserManage = new piLaserManage();
+            _keyboardWedge = new piKeyboardWedge();
         }
+
+        /// <summary>
+        /// The environment row (gatewayid, checkfrequency) of the local SQLite database, as Load()
+        /// read it or Save() built it.
+        /// </summary>
+        public DataTable recordset = new DataTable("environment");
 
         //-------------
         /// <summary>
@@ -361,7 +368,7 @@ namespace bralaVo {
             else {
 
                 // With no rows, an in-memory table is built holding one row: this gateway id with
-                // a check frequency of 250. It is not written to SQLite here.
+                // a check frequency of 250, which Save() then writes through the branch above.
                 recordset = new DataTable("environment");
 
                 // Order: DOCTYPE (optional), XML Declaration, root element...
@@ -386,6 +393,7 @@ namespace bralaVo {
                 newGateWay["gatewayid"] = gatewayID;
 
                 recordset.Rows.Add(newGateWay);
+                return Save();
             }
 
             // Returns false on every path.

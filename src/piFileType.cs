@@ -28,6 +28,17 @@ namespace bralaVo {
         public const string FILE_TYPE_ALL = "All";
         public const string FILE_TYPE_FILTERED = "Filtered";
 
+        /// <summary>
+        /// How a cache directory reads its files; compared by instance, so parse names with Parse.
+        /// </summary>
+        public static readonly piFileType TEXT = new piFileType { fType = "TEXT" };
+        public static readonly piFileType BINARY = new piFileType { fType = "BINARY" };
+        public static piFileType Parse(string name) {
+            if (name == BINARY.fType) return BINARY;
+            if (name == TEXT.fType) return TEXT;
+            throw new ArgumentException("Not a piFileType: " + name);
+        }
+
         //-----------------
         [Browsable(false)]
         public string fType {
@@ -36,6 +47,7 @@ namespace bralaVo {
         }
 
         public const string ITEM_FILE_TYPE = "fType";
+        public const string ITEM_FILE_EXT_FILTER = "fileExtFilter";
         string _fType;
         //-----------------
 

@@ -78,11 +78,10 @@ namespace bralaVo {
 
                 switch (pxn.Name) {
 
-                    // Matches on the element name fType, while ToXML writes the element as "item"
-                    // with a fType child, so what ToXML writes is not read back here.
-                    case ITEM_FILE_TYPE: {
+                    // ToXML writes the element as "item" with its suffixes under "files".
+                    case "item": {
 
-                            foreach (XmlNode xn in pxn.ChildNodes) {
+                            foreach (XmlNode xn in pxn["files"].ChildNodes) {
 
                                 switch (xn.Name) {
 

@@ -59,7 +59,22 @@ namespace bralaVo {
         public static string PATH_TEST = PATH_DATA + "testData";
         public const string CAPTURE = "Capture";
 
+        /// <summary>
+        /// Folders under PATH_DATA, created at start; each ends in "/" (PATH_FILES + "../fonts" is the fonts folder).
+        /// </summary>
+        public static string PATH_FILES = PATH_DATA + "Files/";
+        public static string PATH_CACHE = PATH_DATA + "Cache/";
+        public static string PATH_DESCRIPTOR = PATH_DATA + "Descriptors/";
+
         #endregion
+
+        public static string errorPIMLDefinitionFilename = "";
+        public static volatile bool requestedFileListReceived = false;
+
+        //--------------
+        public static void remoteDelete(string path) {
+            File.Delete(path);
+        }
 
         //-----------------------------
         public static string pathCacheSync(string id) {
@@ -156,10 +171,10 @@ namespace bralaVo {
                     piProcess.baseProcessName = xnName.InnerText;
 
                 XmlNodeList xnlConfig = xdConfig.SelectNodes("/config/dbDirectory");
-                // When several dbDirectory nodes exist, the last one wins. piProcess.environment
+                // When several dbDirectory nodes exist, the last one wins. piEnvironment.environment
                 // must already exist, otherwise a NullReferenceException is caught below.
                 foreach (XmlNode xnConfig in xnlConfig) {
-                    piProcess.environment.dbDirectory = xnConfig.InnerText;
+                    piEnvironment.environment.dbDirectory = xnConfig.InnerText;
                     piProcess.dbPath = xnConfig.InnerText;
 
                     // The database file name depends on deviceType, so deviceType must be set

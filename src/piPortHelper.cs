@@ -103,7 +103,7 @@ namespace bralaVo
             try
             {
                 // Get the device information set based on the device class guid
-                diSetHandle = NativeMethods.SetupDiGetClassDevs(classGuid, null, IntPtr.Zero, NativeMethods.DIGCF.DIGCF_PRESENT);
+                diSetHandle = NativeMethods.SetupDiGetClassDevs(classGuid, null, IntPtr.Zero, SetupDiGetClassDevsFlags.Present);
 
                 // Get the array of DeviceInfoData objects based on the device information set
                 DeviceInfoData[] diDataArray = GetDeviceInfoData(diSetHandle);
@@ -140,7 +140,7 @@ namespace bralaVo
             try
             {
                 // Get the device information set based on the device class guid
-                diSetHandle = NativeMethods.SetupDiGetClassDevs(classGuid, null, IntPtr.Zero, NativeMethods.DIGCF.DIGCF_PRESENT);
+                diSetHandle = NativeMethods.SetupDiGetClassDevs(classGuid, null, IntPtr.Zero, SetupDiGetClassDevsFlags.Present);
                 if (diSetHandle.IsInvalid)
                     throw new Win32Exception();
 
@@ -204,7 +204,7 @@ namespace bralaVo
             if (diData.Length > 0)
                 NativeMethods.SetupDiGetDeviceInstanceId(handle, ref diData[0], null, 0, ref needed);
 
-            int charsNeeded = (int)(needed / sizeof(char)) + 1;
+            int charsNeeded = (int)needed + 1;
             StringBuilder diInstanceId = new StringBuilder(charsNeeded);
 
             // look through the device information list looking for a matching instance id
@@ -242,14 +242,14 @@ namespace bralaVo
             PropertyChangeParameters aPropChangeParams = new PropertyChangeParameters();
 
             // common setup for all kinds of "enabling"
-            aPropChangeParams.classInstallHeader.size = (uint)Marshal.SizeOf(aPropChangeParams.classInstallHeader);
-            aPropChangeParams.classInstallHeader.InstallFunction = NativeMethods.DIF_PROPERTYCHANGE;
-            aPropChangeParams.stateChange = enable ? NativeMethods.DICS_ENABLE : NativeMethods.DICS_DISABLE;
-            aPropChangeParams.scope = (UInt32)NativeMethods.DICS_FLAG.DICS_FLAG_CONFIGSPECIFIC;
-            aPropChangeParams.hwProfile = 0;    // 0 = current hardware profile;
+            aPropChangeParams.Size = 2 * sizeof(int);    // the class install header: Size and DiFunction
+            aPropChangeParams.DiFunction = DiFunction.PropertyChange;
+            aPropChangeParams.StateChange = enable ? StateChangeAction.Enable : StateChangeAction.Disable;
+            aPropChangeParams.Scope = Scopes.ConfigSpecific;
+            aPropChangeParams.HwProfile = 0;    // 0 = current hardware profile;
 
             // Call the function with a handle to the device info set and a DeviceInfoData object.
-            if (NativeMethods.SetupDiSetClassInstallParams(handle, ref diData, ref aPropChangeParams, aPropChangeParams.Size))
+            if (NativeMethods.SetupDiSetClassInstallParams(handle, ref diData, ref aPropChangeParams, Marshal.SizeOf(aPropChangeParams)))
             {
                 if (!NativeMethods.SetupDiChangeState(handle, ref diData))
                     throw new Win32Exception();

@@ -217,14 +217,25 @@ namespace bralaVo
                             {
                                 // Stuff that into the read buf
                                 rbuf.writeToBuffer(inBuff, 0, bytesAvailable);
-                                // Convert the buffer to commands and stuff the queue
-                                extractReadCommand();
+                                // Convert the buffer to commands and stuff the queue, as long as frames are left
+                                uint left;
+                                do { left = rbuf.size; extractReadCommand(); } while (rbuf.size != left);
                                 // Did we find any data requests?
-                                piComMessage msg = readCommandBuff.checkForMessage();
-                                if (msg != null)
+                                piComMessage msg;
+                                while ((msg = readCommandBuff.checkForMessage()) != null)
                                 {
-                                    // Find it and make it a response
+                                    // the parent device handles it; a heartbeat is the keep-alive answer
+                                    if (msg.pcType == piComMessage.MessageType.HEARTBEAT)
+                                        parentDevice.receivedKeepAlive = true;
+                                    parentDevice.handleIncomingMessage(msg);
                                 }
+                            }
+                            // The device's queue goes out through this socket
+                            piComMessage queued = parentDevice.getMessageFromQ();
+                            if (queued != null)
+                            {
+                                sendCommand(queued);
+                                parentDevice.removeMessageFromQ(queued);
                             }
                             // Anything to send?
                             if (writeCommandBuff.size > 0 && outSent == 0)
@@ -248,17 +259,17 @@ namespace bralaVo
                                     outData[8] = (byte)((send.getMessageLength() >> 8) & 0xFF);
                                     outData[9] = (byte)(send.getMessageLength() & 0xFF);
                                     outData[10] = send.getMessageType();                                    
-                                    outData[11] = 0xFF; // time
-                                    outData[12] = 0xFF; // time
-                                    outData[13] = 0xFF; // time
-                                    outData[14] = 0xFF; // time
-                                    outData[15] = 0x00;
-                                    outData[16] = 0x00;
-                                    outData[17] = 0x00;
-                                    outData[18] = 0x00;
+                                    // the sum and xor of the members, which extractReadCommand checks
+                                    byte[] members = send.toByteArray();
+                                    uint sum = 0, xor32 = 0;
+                                    foreach (byte b in members) { sum += b; xor32 ^= b; }
+                                    for (int i = 0; i < 4; i++)
+                                    {
+                                        outData[rbuf.INDEX_SUM + i] = (byte)(sum >> (24 - 8 * i));
+                                        outData[rbuf.INDEX_XOR + i] = (byte)(xor32 >> (24 - 8 * i));
+                                    }
                                     outData[19] = 0x00;
                                     // Stuff in the Members
-                                    byte[] members = send.toByteArray();
                                     Array.Copy(members, 0, outData, 20, members.Length);
 
                                     // Stuff in the ending 
@@ -295,13 +306,19 @@ namespace bralaVo
                             {
                                 // See if we got any dataonPosts
                                 outSent = 0;
-                                socket.Poll(50*1000, SelectMode.SelectRead);
+                                bool readable = socket.Poll(50*1000, SelectMode.SelectRead);
                                 bytesAvailable = Available;
                                 if (bytesAvailable > 0)
                                 {                                    
                                     inBuff =  new byte[MAX_BUFF];
                                     bytesAvailable = socket.Receive(inBuff); 
                                     receiveOk = true;
+                                }
+                                else if (readable)
+                                {
+                                    // readable with nothing to read: the other end has closed
+                                    Console.WriteLine(DateTime.Now + ": Lost It");
+                                    this.ok = false;
                                 }
                                 else
                                     Thread.Sleep(30); // No delay, loop fast                                
@@ -325,6 +342,8 @@ namespace bralaVo
                     }
                 } while (ok);                
         }
+            socket.Close();
+            parentDevice.connected = false;
             Console.WriteLine(DateTime.Now + ": dataThread end");
         }       
         #endregion
@@ -339,6 +358,7 @@ namespace bralaVo
         public void Close()
         {
             Console.WriteLine(DateTime.Now + ": Closing Socket");
+            ok = false;
             try
             {
                 socket.Shutdown(SocketShutdown.Both);

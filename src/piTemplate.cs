@@ -16,13 +16,48 @@ namespace bralaVo
             get
             {
                 string s = "";
-                foreach (piTranslator pt in gw.translators)
+                foreach (piTranslator pt in bralaVo.pGateway.translators)
                 {
-                    if (pt.Id == _translatorID)
-                        s = pt.Name;
+                    if (pt.id == _translatorID)
+                        s = pt.name;
                 }
                 return s;
             }
+        }
+        #endregion
+        #region Lookups
+        public static piTemplate NO_TEMPLATE = new piTemplate() { id = -1 };
+
+        /// <summary>
+        /// The current device's template with this id, or NO_TEMPLATE.
+        /// </summary>
+        public static piTemplate fromID(int id)
+        {
+            piDevice pd = piDevice.currentDevice;
+            piTemplate pt = (pd == null || pd.templates == null) ? null : pd.templates.fromID(id) as piTemplate;
+            return pt ?? NO_TEMPLATE;
+        }
+
+        /// <summary>
+        /// The current device's template of this name; a name it does not hold yet is added to
+        /// its templates under a new id.
+        /// </summary>
+        public static piTemplate fromName(string name)
+        {
+            piDevice pd = piDevice.currentDevice;
+            if (pd == null || pd.templates == null)
+                return NO_TEMPLATE;
+            piTemplate pt = pd.templates.fromName(name) as piTemplate;
+            if (pt == null)
+            {
+                int id = 0;
+                foreach (piBaseXML itm in pd.templates)
+                    if (itm != null && itm.id >= id)
+                        id = itm.id + 1;
+                pt = new piTemplate() { id = id, name = name };
+                pd.templates.Add(pt);
+            }
+            return pt;
         }
         #endregion
         #region Overridden Methods

@@ -280,9 +280,21 @@ namespace bralaVo
     public class piTranslator : piBaseXML
     {
         #region Constructor and Destructor
+        public static piTranslator NO_TRANSLATOR = new piTranslator() { id = -1 };
+
         public piTranslator()
             : base(null)
         {
+        }
+
+        /// <summary>
+        /// The translator with this id, named from the gateway's translators.
+        /// </summary>
+        public piTranslator(int id)
+            : base(null)
+        {
+            this.id = id;
+            name = bralaVo.pGateway.translators.nameFromID(id);
         }
         #endregion
     }

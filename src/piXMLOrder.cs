@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Xml;
 
 namespace bralaVo
 {
@@ -56,6 +57,26 @@ namespace bralaVo
             if (!string.IsNullOrEmpty(xmlFilename))
                 this.xmlFilename = xmlFilename;
             received = false;
+        }
+        public const string ITEM_XML_FILENAME = "xmlFilename";
+
+        /// <summary>
+        /// The order that a device's SEND_XML_VIA_ORDER content names, e.g.
+        /// &lt;xmlOrder&gt;&lt;xmlFilename&gt;a.xml&lt;/xmlFilename&gt;&lt;/xmlOrder&gt;; null when it names none.
+        /// </summary>
+        public static piXMLOrder fromXMLString(string xml)
+        {
+            try
+            {
+                XmlDocument xd = new XmlDocument();
+                xd.XmlResolver = null;
+                xd.LoadXml(xml);
+                XmlNode xn = xd.DocumentElement[ITEM_XML_FILENAME];
+                if (xn != null && xn.InnerText.Length > 0)
+                    return new piXMLOrder(xn.InnerText);
+            }
+            catch (XmlException) { }
+            return null;
         }
         public static void setOrderReceived(string xmlFilename)
         {

@@ -36,6 +36,64 @@ namespace bralaVo
         /// </summary>
         private object lockDB = new object();
 
+        #region shared state
+        SQLiteConnection mConn;
+
+        dbCmd mDB
+        {
+            get { return new dbCmd(mConn); }
+        }
+
+        static logger mLogger = new logger();
+
+        logger logger()
+        {
+            return mLogger;
+        }
+
+        /// <summary>
+        /// In-memory copies of the current and history tables, read by readDataTables().
+        /// </summary>
+        public DataTable dt_currentData;
+        public DataTable dt_hisData;
+
+        /// <summary>
+        /// Tables that genHeader has set up; their names are also in t_querylist.
+        /// </summary>
+        public List<string> tableList = new List<string>();
+
+        string _sqlHeader;
+
+        public pidbLite(piDevice device)
+            : base(device)
+        {
+        }
+
+        public void readDataTables()
+        {
+            dt_currentData = readTable(pisys.table_current);
+            dt_hisData = readTable(pisys.table_hisData);
+        }
+
+        /// <summary>
+        /// The table's rows, or an empty table when it is not in the file.
+        /// </summary>
+        DataTable readTable(string table)
+        {
+            DataTable dt = new DataTable(table);
+
+            try
+            {
+                new SQLiteDataAdapter("select * from " + table, mConn).Fill(dt);
+            }
+            catch (SQLiteException)
+            {
+            }
+
+            return dt;
+        }
+        #endregion
+
         public string filename
         {
             // A relative name, so the file sits in the process working directory.
@@ -203,8 +261,9 @@ namespace bralaVo
 
                     conn.Open();
 
-                    // Runs through the shared mConn, not the local conn opened just above.
-                    query("delete from " + table);
+                    // Runs through the shared mConn, not the local conn opened just above. The
+                    // table is dropped, as it is created again below.
+                    query("drop table if exists " + table);
 
                     if (dt_currentData == null)
                     {
@@ -232,8 +291,8 @@ namespace bralaVo
                     string colList = string.Join(",", cols.ToArray());
                     string joins = "";
 
-                    // Each call appends the joined columns, typed text, to colList. The order
-                    // area, line, dev fixes the order of the extra columns.
+                    // The joins add no columns: their key columns are in colList already, and
+                    // the rows bring values for those alone.
                     addJoinToSQL(table, "area", ref colList, ref joins);
                     addJoinToSQL(table, "line", ref colList, ref joins);
                     addJoinToSQL(table, "dev", ref colList, ref joins);
@@ -409,7 +468,6 @@ namespace bralaVo
                 }
 
                 sql += c.ColumnName + "=?,";
-                cols += "," + c.ColumnName + " text";
             }
 
             // Drops the trailing comma. If no column matched, it drops the final space of " where
@@ -499,6 +557,57 @@ namespace bralaVo
 
         #region t_devdata CRUD
         /// <summary>
+        /// Makes the table (and its t_querylist entry) when missing, and gives the head of the
+        /// multi-row insert into it.
+        /// </summary>
+        public bool genHeader(ref string header, string table)
+        {
+            try
+            {
+                open();
+
+                query("create table if not exists " + table + " (devID integer, data text, datetime real)");
+                query("create table if not exists t_querylist (table_name text primary key, is_used integer)");
+
+                SQLiteCommand cmd = new SQLiteCommand("insert or replace into t_querylist (table_name, is_used) values (@table, 1)", mConn);
+                cmd.Parameters.AddWithValue("@table", table);
+                cmd.ExecuteNonQuery();
+
+                if (!tableList.Contains(table))
+                {
+                    tableList.Add(table);
+                }
+
+                header = "insert into " + table + " (devID, data, datetime) values ";
+
+                return true;
+            }
+            catch (Exception err)
+            {
+                logger().error(table + " genHeader: " + err.Message);
+
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Appends the bubble's value group, ending in a comma: the device's number in the device
+        /// list (0 for none), its items as "id=value;..." and the batch's time as an OLE date.
+        /// </summary>
+        public void genValue(ref string sql, ref piDataBubble db, ref DateTime dt)
+        {
+            var items = new List<string>();
+
+            foreach (piDataBubbleItem item in db.items)
+            {
+                items.Add(item.id + "=" + item.value);
+            }
+
+            sql += "(" + (piDevice.devices.IndexOf(device) + 1) + ",'" + string.Join(";", items.ToArray()).Replace("'", "''") + "'," +
+                dt.ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture) + "),";
+        }
+
+        /// <summary>
         /// Writes the whole batch as one multi-row insert, and every bubble gets the same
         /// timestamp. Each genValue call is expected to append a value group ending in a comma. The
         /// list should not be empty, or the last character of the header would be cut off instead.
@@ -529,9 +638,8 @@ namespace bralaVo
             ret = query(sql);
             close();
 
-            // A multi-row insert affects one row per bubble, so any batch of more than one bubble
-            // also reaches this message.
-            if (ret != 1)
+            // A multi-row insert affects one row per bubble.
+            if (ret != dbs.Count)
             {
                 Console.WriteLine("disk full！" + pisys.getThreadID() + "," + sql);
             }

@@ -40,13 +40,13 @@ namespace bralaVo {
                 // The accepted names must match piStable.getAllNames(), otherwise a value offered
                 // in the list is rejected when chosen.
                 switch (value as string) {
-                    case piStable.STABLE_0:     return piStable.STABLE_0;
-                    case piStable.STABLE_1:     return piStable.STABLE_1;
-                    case piStable.STABLE_2:     return piStable.STABLE_2;
-                    case piStable.STABLE_3:     return piStable.STABLE_3;
-                    case piStable.STABLE_5:     return piStable.STABLE_5;
-                    case piStable.STABLE_8:     return piStable.STABLE_8;
-                    case piStable.STABLE_13:    return piStable.STABLE_13;
+                    case piStable.STABLE_0:     return 0;
+                    case piStable.STABLE_1:     return 1;
+                    case piStable.STABLE_2:     return 2;
+                    case piStable.STABLE_3:     return 3;
+                    case piStable.STABLE_5:     return 5;
+                    case piStable.STABLE_8:     return 8;
+                    case piStable.STABLE_13:    return 13;
 
                     default: break;
                 }

@@ -11,7 +11,7 @@ namespace bralaVo
     /// Limits the time property to the half-hour list from getAllTimes; the grid offers no free
     /// entry.
     /// </summary>
-    public class timeConverter : TypeConverter
+    public class timeConverter : Int32Converter
     {
         public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
         {
@@ -27,8 +27,8 @@ namespace bralaVo
             return new StandardValuesCollection(piArchive.getAllTimes());
         }
         /// <summary>
-        /// Accepts ints directly; other source types fall to the base converter, which does not
-        /// parse strings.
+        /// Accepts ints directly; other source types fall to the base Int32Converter, which parses
+        /// the grid's text into the int property.
         /// </summary>
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {

@@ -67,6 +67,7 @@ namespace bralaVo
 
                     // Set source
                     dgvRun.DataSource = bs;
+                    tsData.Visible = true;
                     dgvRun.Invalidate();
                 }
             }
@@ -393,7 +394,7 @@ namespace bralaVo
                 if (r.Match(s).Success == true)
                 {
                     // Do file stuff
-                    filename = getNextFile();
+                    s = filename = getNextFile();
                     // If this is the case, we don't have a general record in our list to send.
                     if (s == "" && filename == "")
                     {
@@ -520,6 +521,11 @@ namespace bralaVo
                     fi.CopyTo(bralaVo.SEND_DIR + @"\" + fi.Name);
                     fi.Delete();
                 }
+                if (pnlImage.Visible)
+                    lbRun.Visible = true;
+                else
+                    tvInfo.Visible = true;
+                dgvRun.Visible = true;
             }
         }
         #endregion
@@ -711,6 +717,7 @@ namespace bralaVo
             // 
             // scInfo.Panel1
             // 
+            this.scInfo.Panel1.Controls.Add(this.lbRun);
             this.scInfo.Panel1.Controls.Add(this.tvInfo);
             // 
             // scInfo.Panel2
@@ -736,7 +743,7 @@ namespace bralaVo
             // 
             // ilInfo
             // 
-            this.ilInfo.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("ilInfo.ImageStream")));
+            this.ilInfo.Images.Add(new System.Drawing.Bitmap(16, 16));
             this.ilInfo.TransparentColor = System.Drawing.Color.Transparent;
             this.ilInfo.Images.SetKeyName(0, "run.ico");
             // 

@@ -18,6 +18,22 @@ namespace bralaVo
         private ImageList ilSetupTab;
         private ucSetupGeneral ucSetupGeneral1;
         private ucSetupDevice ucSetupDevice1;
+        private TabPage tpOptions;
+        private Label lblCheckFrequency;
+        private TextBox tbCheckFrequency;
+        private Label lblScreenUpdateFrequency;
+        private TextBox tbScreenUpdateFrequency;
+        private Label lblScreenSize;
+        private RadioButton rbSize1;
+        private RadioButton rbSize2;
+        private RadioButton rbSize3;
+        private Label lblTranslator;
+        private ComboBox cbTranslator;
+        private CheckBox cbShowScreen;
+        private Label lblName;
+        private TextBox tbName;
+        private Label lblTranslationFolder;
+        private Button btnBrowse;
 
         public ucSetup()
         {
@@ -32,6 +48,14 @@ namespace bralaVo
 
         private void ucSetup_Load(object sender, EventArgs e)
         {
+            tbCheckFrequency.Text = Properties.Settings.Default.defaultFrequency.ToString();
+            tbScreenUpdateFrequency.Text = Properties.Settings.Default.screenFrequency.ToString();
+            rbSize1.Checked = Properties.Settings.Default.screenSize == 1;
+            rbSize2.Checked = Properties.Settings.Default.screenSize == 2;
+            rbSize3.Checked = Properties.Settings.Default.screenSize == 3;
+            cbTranslator.Text = Properties.Settings.Default.translationDefinition;
+            cbShowScreen.Checked = Properties.Settings.Default.visibleScreen;
+            tbName.Text = Properties.Settings.Default.machineName;
         }
 
         public static void checkSubDirectories()
@@ -208,16 +232,34 @@ namespace bralaVo
             this.ucSetupGeneral1 = new ucSetupGeneral();
             this.tpDevice = new TabPage();
             this.ucSetupDevice1 = new ucSetupDevice();
+            this.tpOptions = new TabPage();
+            this.lblCheckFrequency = new Label();
+            this.tbCheckFrequency = new TextBox();
+            this.lblScreenUpdateFrequency = new Label();
+            this.tbScreenUpdateFrequency = new TextBox();
+            this.lblScreenSize = new Label();
+            this.rbSize1 = new RadioButton();
+            this.rbSize2 = new RadioButton();
+            this.rbSize3 = new RadioButton();
+            this.lblTranslator = new Label();
+            this.cbTranslator = new ComboBox();
+            this.cbShowScreen = new CheckBox();
+            this.lblName = new Label();
+            this.tbName = new TextBox();
+            this.lblTranslationFolder = new Label();
+            this.btnBrowse = new Button();
             this.ilSetupTab = new ImageList(this.components);
             this.tabGeneralSetup.SuspendLayout();
             this.tpGeneral.SuspendLayout();
             this.tpDevice.SuspendLayout();
+            this.tpOptions.SuspendLayout();
             this.SuspendLayout();
             // 
             // tabGeneralSetup
             // 
             this.tabGeneralSetup.Controls.Add(this.tpGeneral);
             this.tabGeneralSetup.Controls.Add(this.tpDevice);
+            this.tabGeneralSetup.Controls.Add(this.tpOptions);
             this.tabGeneralSetup.Dock = DockStyle.Fill;
             this.tabGeneralSetup.ImageList = this.ilSetupTab;
             this.tabGeneralSetup.Location = new Point(0, 0);
@@ -265,6 +307,152 @@ namespace bralaVo
             this.ucSetupDevice1.Size = new Size(686, 448);
             this.ucSetupDevice1.TabIndex = 0;
             // 
+            // tpOptions
+            // 
+            this.tpOptions.Controls.Add(this.lblCheckFrequency);
+            this.tpOptions.Controls.Add(this.tbCheckFrequency);
+            this.tpOptions.Controls.Add(this.lblScreenUpdateFrequency);
+            this.tpOptions.Controls.Add(this.tbScreenUpdateFrequency);
+            this.tpOptions.Controls.Add(this.lblScreenSize);
+            this.tpOptions.Controls.Add(this.rbSize1);
+            this.tpOptions.Controls.Add(this.rbSize2);
+            this.tpOptions.Controls.Add(this.rbSize3);
+            this.tpOptions.Controls.Add(this.lblTranslator);
+            this.tpOptions.Controls.Add(this.cbTranslator);
+            this.tpOptions.Controls.Add(this.cbShowScreen);
+            this.tpOptions.Controls.Add(this.lblName);
+            this.tpOptions.Controls.Add(this.tbName);
+            this.tpOptions.Controls.Add(this.lblTranslationFolder);
+            this.tpOptions.Controls.Add(this.btnBrowse);
+            this.tpOptions.Location = new Point(4, 22);
+            this.tpOptions.Name = "tpOptions";
+            this.tpOptions.Padding = new Padding(3);
+            this.tpOptions.Size = new Size(692, 454);
+            this.tpOptions.TabIndex = 2;
+            this.tpOptions.Text = "Options";
+            this.tpOptions.UseVisualStyleBackColor = true;
+            // 
+            // lblCheckFrequency
+            // 
+            this.lblCheckFrequency.AutoSize = true;
+            this.lblCheckFrequency.Location = new Point(12, 15);
+            this.lblCheckFrequency.Name = "lblCheckFrequency";
+            this.lblCheckFrequency.Text = "Check Frequency (ms)";
+            // 
+            // tbCheckFrequency
+            // 
+            this.tbCheckFrequency.Location = new Point(200, 12);
+            this.tbCheckFrequency.Name = "tbCheckFrequency";
+            this.tbCheckFrequency.Size = new Size(100, 20);
+            this.tbCheckFrequency.TabIndex = 0;
+            this.tbCheckFrequency.Leave += new EventHandler(this.tbCheckFrequency_Leave);
+            // 
+            // lblScreenUpdateFrequency
+            // 
+            this.lblScreenUpdateFrequency.AutoSize = true;
+            this.lblScreenUpdateFrequency.Location = new Point(12, 41);
+            this.lblScreenUpdateFrequency.Name = "lblScreenUpdateFrequency";
+            this.lblScreenUpdateFrequency.Text = "Screen Update Frequency (ms)";
+            // 
+            // tbScreenUpdateFrequency
+            // 
+            this.tbScreenUpdateFrequency.Location = new Point(200, 38);
+            this.tbScreenUpdateFrequency.Name = "tbScreenUpdateFrequency";
+            this.tbScreenUpdateFrequency.Size = new Size(100, 20);
+            this.tbScreenUpdateFrequency.TabIndex = 1;
+            this.tbScreenUpdateFrequency.Leave += new EventHandler(this.tbScreenUpdateFrequency_Leave);
+            // 
+            // lblScreenSize
+            // 
+            this.lblScreenSize.AutoSize = true;
+            this.lblScreenSize.Location = new Point(12, 67);
+            this.lblScreenSize.Name = "lblScreenSize";
+            this.lblScreenSize.Text = "Screen Size";
+            // 
+            // rbSize1
+            // 
+            this.rbSize1.AutoSize = true;
+            this.rbSize1.Location = new Point(200, 65);
+            this.rbSize1.Name = "rbSize1";
+            this.rbSize1.TabIndex = 2;
+            this.rbSize1.Text = "1 x";
+            this.rbSize1.Click += new EventHandler(this.rbSize1_Click);
+            // 
+            // rbSize2
+            // 
+            this.rbSize2.AutoSize = true;
+            this.rbSize2.Location = new Point(260, 65);
+            this.rbSize2.Name = "rbSize2";
+            this.rbSize2.TabIndex = 3;
+            this.rbSize2.Text = "1.5 x";
+            this.rbSize2.Click += new EventHandler(this.rbSize2_Click);
+            // 
+            // rbSize3
+            // 
+            this.rbSize3.AutoSize = true;
+            this.rbSize3.Location = new Point(320, 65);
+            this.rbSize3.Name = "rbSize3";
+            this.rbSize3.TabIndex = 4;
+            this.rbSize3.Text = "2 x";
+            this.rbSize3.Click += new EventHandler(this.rbSize3_Click);
+            // 
+            // lblTranslator
+            // 
+            this.lblTranslator.AutoSize = true;
+            this.lblTranslator.Location = new Point(12, 95);
+            this.lblTranslator.Name = "lblTranslator";
+            this.lblTranslator.Text = "Translator Definition";
+            // 
+            // cbTranslator
+            // 
+            this.cbTranslator.Location = new Point(200, 92);
+            this.cbTranslator.Name = "cbTranslator";
+            this.cbTranslator.Size = new Size(200, 21);
+            this.cbTranslator.TabIndex = 5;
+            this.cbTranslator.DropDown += new EventHandler(this.cbTranslator_DropDown);
+            this.cbTranslator.SelectedIndexChanged += new EventHandler(this.cbTranslator_SelectedIndexChanged);
+            // 
+            // cbShowScreen
+            // 
+            this.cbShowScreen.AutoSize = true;
+            this.cbShowScreen.Location = new Point(200, 121);
+            this.cbShowScreen.Name = "cbShowScreen";
+            this.cbShowScreen.TabIndex = 6;
+            this.cbShowScreen.Text = "Show Device Screen";
+            this.cbShowScreen.CheckedChanged += new EventHandler(this.cbShowScreen_CheckedChanged);
+            // 
+            // lblName
+            // 
+            this.lblName.AutoSize = true;
+            this.lblName.Location = new Point(12, 149);
+            this.lblName.Name = "lblName";
+            this.lblName.Text = "Machine Name";
+            // 
+            // tbName
+            // 
+            this.tbName.Location = new Point(200, 146);
+            this.tbName.Name = "tbName";
+            this.tbName.Size = new Size(200, 20);
+            this.tbName.TabIndex = 7;
+            this.tbName.Leave += new EventHandler(this.tbName_Leave);
+            // 
+            // lblTranslationFolder
+            // 
+            this.lblTranslationFolder.AutoSize = true;
+            this.lblTranslationFolder.Location = new Point(12, 177);
+            this.lblTranslationFolder.Name = "lblTranslationFolder";
+            this.lblTranslationFolder.Text = "Translation Folder";
+            // 
+            // btnBrowse
+            // 
+            this.btnBrowse.Location = new Point(200, 172);
+            this.btnBrowse.Name = "btnBrowse";
+            this.btnBrowse.Size = new Size(75, 23);
+            this.btnBrowse.TabIndex = 8;
+            this.btnBrowse.Text = "Browse...";
+            this.btnBrowse.UseVisualStyleBackColor = true;
+            this.btnBrowse.Click += new EventHandler(this.btnBrowse_Click);
+            // 
             // ilSetupTab
             // 
             this.ilSetupTab.ColorDepth = ColorDepth.Depth32Bit;
@@ -282,6 +470,8 @@ namespace bralaVo
             this.tabGeneralSetup.ResumeLayout(false);
             this.tpGeneral.ResumeLayout(false);
             this.tpDevice.ResumeLayout(false);
+            this.tpOptions.ResumeLayout(false);
+            this.tpOptions.PerformLayout();
             this.ResumeLayout(false);
         }
 

@@ -413,6 +413,7 @@ namespace bralaVo
             this.ilTreeViewDevices.ColorDepth = ColorDepth.Depth32Bit;
             this.ilTreeViewDevices.ImageSize = new Size(16, 16);
             this.ilTreeViewDevices.TransparentColor = Color.Transparent;
+            this.ilTreeViewDevices.Images.Add("device", new Bitmap(16, 16));
             // 
             // tcDevice
             // 
@@ -538,6 +539,8 @@ namespace bralaVo
             this.ilSetupDevice.ColorDepth = ColorDepth.Depth32Bit;
             this.ilSetupDevice.ImageSize = new Size(16, 16);
             this.ilSetupDevice.TransparentColor = Color.Transparent;
+            foreach (string key in new string[] { "dir", "dir-open", "file", "triangle-right", "device", "arrows-left" })
+                this.ilSetupDevice.Images.Add(key, new Bitmap(16, 16));
             // 
             // ucSetupDevice
             // 

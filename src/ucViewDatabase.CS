@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SQLite;
 using System.Drawing;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -188,6 +189,8 @@ namespace bralaVo
 
         public void refreshGrid()
         {
+            // unbind first: addDBs clears the columns, and binding the same set again makes none
+            dgvMain.DataSource = null;
             dgvMain.DataSource = dsMain;
             dgvMain.DataMember = database.CurrentTable;
 
@@ -232,12 +235,23 @@ namespace bralaVo
 
         private void reloadDataSet()
         {
-            dsMain = new DataSet("main");
+            dsMain = bralaVo.getDataSetLocal(database.CurrentTable, filterString);
         }
 
         private bool dbExecute(string sql)
         {
-            return false;
+            try
+            {
+                using (SQLiteConnection conn = database.GetDatabase().open())
+                    new SQLiteCommand(sql, conn).ExecuteNonQuery();
+                return true;
+            }
+            catch (Exception e)
+            {
+                lastError = e.Message;
+                Gateway.debugError(sql + ": " + lastError);
+                return false;
+            }
         }
 
         private List<string> getUniqueList(string columnName)
@@ -246,12 +260,36 @@ namespace bralaVo
 
             List<string> srlist = new List<string>();
             string sql = "SELECT DISTINCT CAST(" + columnName + " AS NCHAR) FROM " + database.CurrentTable;
+            try
+            {
+                using (SQLiteConnection conn = database.GetDatabase().open())
+                    new SQLiteDataAdapter(sql, conn).Fill(dstemp);
+                foreach (DataRow dr in dstemp.Tables[0].Rows)
+                    srlist.Add("" + dr[0]);
+            }
+            catch (Exception e)
+            {
+                lastError = e.Message;
+            }
             return srlist;
         }
 
         private bool tableExists(string table)
         {
-            return false;
+            try
+            {
+                using (SQLiteConnection conn = database.GetDatabase().open())
+                {
+                    SQLiteCommand cmd = new SQLiteCommand("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = @table", conn);
+                    cmd.Parameters.AddWithValue("@table", table);
+                    return Convert.ToInt32(cmd.ExecuteScalar()) > 0;
+                }
+            }
+            catch (Exception e)
+            {
+                lastError = e.Message;
+                return false;
+            }
         }
 
         private bool dropTable(string table)
@@ -325,7 +363,7 @@ namespace bralaVo
 
             string sql = "CREATE TABLE WIP " + s;
 
-            if (dbExecute(sql))
+            if (!dbExecute(sql))
             {
                 return false;
             }
@@ -343,7 +381,7 @@ namespace bralaVo
 
             string sql = "CREATE TABLE History " + s;
 
-            if (dbExecute(sql))
+            if (!dbExecute(sql))
             {
                 return false;
             }
@@ -385,8 +423,7 @@ namespace bralaVo
                 DataRow drLocal = (drFound.Length > 0) ? drFound[0] : null;
                 if (drLocal == null)
                 {
-                    // if not found, skip
-                    continue;
+                    // if not found, add it below
                 }
                 else
                 {
@@ -394,8 +431,9 @@ namespace bralaVo
                     drLocal.Delete();
                 }
 
-                dbLocal.Tables[0].Rows.Add(dbNew.AssetID, dbNew.WONumber, dbNew.WOActionCode, dbNew.WOActionDescription, dbNew.WOActionR1, dbNew.WOActionR2, dbNew.WOStatus, dbNew.User, dbNew.Location, dbNew.Device, dbNew.Mode, dbNew.TimeStart, dbNew.TimeEnd, dbNew.TimeTotal.ToString(), dbNew.Sync, dbNew.index, dbNew.OO.WOStatus, dbNew.OO.User, dbNew.OO.Location, dbNew.OO.Mode, "", "");
+                dbLocal.Tables[0].Rows.Add(dbNew.index, dbNew.AssetID, dbNew.WONumber, dbNew.WOActionCode, dbNew.WOActionDescription, dbNew.WOActionR1, dbNew.WOActionR2, dbNew.WOStatus, dbNew.User, dbNew.Location, dbNew.Device, dbNew.Mode, dbNew.TimeStart, dbNew.TimeEnd, dbNew.TimeTotal.ToString(), dbNew.Sync, dbNew.index, dbNew.OO.WOStatus, dbNew.OO.User, dbNew.OO.Location, dbNew.OO.Mode, "", "");
             }
+            database.Update(dbLocal, table);
 
             // set the cPageSize around recordCount / cPage
             if (page != 0) if (cPage != page) return;
@@ -412,7 +450,7 @@ namespace bralaVo
                 cPageSize = pageSize;
 
             sstxtCount.Text = String.Format("{0:#,#} record(s)", recordCount);
-            sstxtXofY.Text = String.Format("showing {0:#,#}-{1:#,#} of {2:#,#}", Math.Max(1, (cPage - 1) * cPageSize), Math.Min(recordCount, cPage * cPageSize), recordCount);
+            sstxtXofY.Text = String.Format("showing {0:#,#}-{1:#,#} of {2:#,#}", Math.Max(1, (cPage - 1) * cPageSize + 1), Math.Min(recordCount, cPage * cPageSize), recordCount);
             sstxtCount.Visible = sstxtXofY.Visible = tsslPage.Visible = false;
             tsbtnFirstPage.Enabled = (cPage > 1) ? true : false;
             tsbtnPreviousPage.Enabled = (cPage > 1) ? true : false;
@@ -504,6 +542,13 @@ namespace bralaVo
         {
             createGatewayTables();
             resetGrid();
+
+            if (doneInit)
+                return;
+            doneInit = true;
+            reloadThread = new Thread(manageReload);
+            reloadThread.IsBackground = true;
+            reloadThread.Start();
         }
 
         private void dgvMain_Paint(object sender, PaintEventArgs e)

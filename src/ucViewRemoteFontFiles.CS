@@ -48,7 +48,7 @@ namespace bralaVo
             if (tvRemoteFiles.SelectedNode == null)
                 return;
 
-            string sPath = Path.Combine(piFiles.PATH_FILES, tvRemoteFiles.SelectedNode.Text);
+            string sPath = Path.Combine(piFiles.PATH_FILES + @"../fonts", tvRemoteFiles.SelectedNode.Text);
             try
             {
                 piFiles.remoteDelete(sPath);

@@ -10,7 +10,7 @@ namespace bralaVo
     /// <summary>
     /// Limits the when property to Daily or Weekly in a drop-down.
     /// </summary>
-    public class whenConverter : TypeConverter
+    public class whenConverter : StringConverter
     {
         public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
         {
@@ -26,7 +26,7 @@ namespace bralaVo
             return new StandardValuesCollection(piArchive.getAllWhens());
         }
         /// <summary>
-        /// Strings are accepted here but ConvertFrom still defers to the base converter.
+        /// Strings are accepted here; ConvertFrom defers to the base StringConverter, which keeps them.
         /// </summary>
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {

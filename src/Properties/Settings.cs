@@ -4,7 +4,8 @@ using System.Configuration;
 namespace bralaVo.Properties
 {
     /// <summary>
-    /// The gateway's user settings; defaults in app.config. The Setup grids show this object, so
+    /// The gateway's user settings; defaults in the DefaultSettingValue attributes (Mono never saves
+    /// over a value kept in app.config). The Setup grids show this object, so
     /// each setting's DisplayName is the label that the grids' handlers compare.
     /// </summary>
     public sealed class Settings : ApplicationSettingsBase
@@ -14,6 +15,18 @@ namespace bralaVo.Properties
         public static Settings Default
         {
             get { return defaultInstance; }
+        }
+
+        /// <summary>
+        /// Mono writes a setting still at its default as an empty value, which reads back as "":
+        /// setting each one first makes every value be written in full.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+                this[property.Name] = this[property.Name];
+
+            base.Save();
         }
 
         [UserScopedSetting, DefaultSettingValue("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" />"),
