@@ -160,7 +160,7 @@ namespace Gateway.Tests
             db.updateDataTable("t_mirror");
             db.updateDataTable("t_mirror");
             Assert.Equal(2, count(db, "t_mirror"));
-            Assert.Equal("1", db.execute("select data from t_mirror where rowid = 2"));
+            Assert.Equal("1=1", db.execute("select data from t_mirror where rowid = 2"));
 
             Assert.True(db.removeTable(pisys.table_current));
             Assert.Empty(db.dt_currentData.Rows);
