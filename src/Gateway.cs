@@ -91,8 +91,7 @@ namespace bralaVo
 
                 piDevice device = new piDevice();
                 device.parentGateway = this;
-                piConnectionFixedTCPIP connection = new piConnectionFixedTCPIP();
-                connection.connectionType = piConnection.CT_FIXED_TCPIP;
+                piConnectionFixedTCPIP connection = (piConnectionFixedTCPIP)piConnection.fromName(piConnection.CT_FIXED_TCPIP);
                 connection.ipAddress = hostPort[0];
                 connection.port = port;
                 connection.parentDevice = device;

@@ -28,6 +28,7 @@ namespace bralaVo
 
             piEnvironment.environment = new piEnvironment();
             piFiles.init();
+            piEnvironment.environment.Load();
             bralaVo.createDataFolders();
 
             bralaVo.pGateway.formGateway = new formGateway();
@@ -72,6 +73,11 @@ namespace bralaVo
 
             if (Properties.Settings.Default.showProperties)
                 bralaVo.showProperties();
+        }
+
+        private void frmMain_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            piEnvironment.environment.Save();
         }
 
         private void tcMain_SelectedIndexChanged(object sender, EventArgs e)
@@ -197,6 +203,7 @@ namespace bralaVo
             // 
             // ssMain
             // 
+            this.ssMain.AutoSize = false;
             this.ssMain.Items.AddRange(new ToolStripItem[] {
                 bralaVo.tsslFile});
             this.ssMain.Location = new Point(0, 608);
@@ -226,6 +233,7 @@ namespace bralaVo
             this.Name = "frmMain";
             this.Text = "Gateway";
             this.Load += new EventHandler(this.frmMain_Load);
+            this.FormClosed += new FormClosedEventHandler(this.frmMain_FormClosed);
             this.tcMain.ResumeLayout(false);
             this.tpSetup.ResumeLayout(false);
             this.tpProperties.ResumeLayout(false);

@@ -282,6 +282,9 @@ namespace bralaVo
                                     outBuff = outData;
                                     socket.Send(outBuff);
                                     receiveOk = true;
+                                    // after closing the connection the socket is done with
+                                    if (send.pcType == piComMessage.MessageType.CLOSE_CONNECTION)
+                                        ok = false;
                                 }
                                 else
                                     Thread.Sleep(30); // No delay, loop fast

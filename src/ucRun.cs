@@ -763,6 +763,7 @@ namespace bralaVo
             dataGridViewCellStyle2.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
             dataGridViewCellStyle2.WrapMode = System.Windows.Forms.DataGridViewTriState.True;
             this.dgvRun.ColumnHeadersDefaultCellStyle = dataGridViewCellStyle2;
+            this.dgvRun.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dgvRun.Enabled = false;
             this.dgvRun.EnableHeadersVisualStyles = false;
             this.dgvRun.Location = new System.Drawing.Point(0, 0);

@@ -381,7 +381,7 @@ namespace bralaVo
             // rbSize2
             // 
             this.rbSize2.AutoSize = true;
-            this.rbSize2.Location = new Point(260, 65);
+            this.rbSize2.Location = new Point(310, 65);
             this.rbSize2.Name = "rbSize2";
             this.rbSize2.TabIndex = 3;
             this.rbSize2.Text = "1.5 x";
@@ -390,7 +390,7 @@ namespace bralaVo
             // rbSize3
             // 
             this.rbSize3.AutoSize = true;
-            this.rbSize3.Location = new Point(320, 65);
+            this.rbSize3.Location = new Point(420, 65);
             this.rbSize3.Name = "rbSize3";
             this.rbSize3.TabIndex = 4;
             this.rbSize3.Text = "2 x";

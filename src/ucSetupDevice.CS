@@ -173,7 +173,6 @@ namespace bralaVo
             if (e.ChangedItem.Label == "Show Properties")
             {
                 bralaVo.sendToScreen(OP.SCREEN_PROPERTIES.On());
-                this.Hide();
             }
             
             pgDevice.Refresh();

@@ -29,7 +29,6 @@ namespace bralaVo
             if (e.ChangedItem.Label == "Show Properties")
             {
                 bralaVo.sendToScreen(OP.SCREEN_PROPERTIES.On());
-                this.Hide();
             }
 
             if (e.ChangedItem.Label == "Show Properties on Start")

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
-using System.Text;
 using System.Threading;
 using bralaVo;
 using Xunit;
@@ -181,6 +180,32 @@ namespace Gateway.Tests
         }
 
         [Fact]
+        public void VirtualPortConnectionSendsAndReadsOverItsComPort()
+        {
+            piConnectionVirtualPort usb = (piConnectionVirtualPort)piConnection.fromName(piConnection.CT_USB);
+            usb.comPort = dir + "/gw";
+            peer = new piComPort(dir + "/peer", 9600, Parity.None, 8, StopBits.One, Handshake.None);
+
+            Assert.Null(usb.checkMessage());
+            Assert.True(usb.connected);
+            Assert.True(usb.sendMessage(new piComMessage(piComMessage.MessageType.PING_DEVICE, "ping")));
+            piComMessage got = null;
+            Assert.True(SpinWait.SpinUntil(() => (got = peer.readMessage()) != null, 3000));
+            Assert.Equal("ping", got.content);
+
+            send(new piComMessage(piComMessage.MessageType.PING_DEVICE));
+            send(new piComMessage(piComMessage.MessageType.ACK, piComMessage.ACCEPT));
+            Assert.True(SpinWait.SpinUntil(() => usb.bytesAvailable == 18 + 24, 3000));
+            Assert.Equal(piComMessage.MessageType.PING_DEVICE, usb.checkMessage().type);
+            Assert.Equal(piComMessage.MessageType.PING_DEVICE, usb.readMessage().type);
+            Assert.Equal(piComMessage.ACCEPT, usb.readMessage().content);
+            Assert.Null(usb.readMessage());
+
+            usb.close();
+            Assert.False(usb.connected);
+        }
+
+        [Fact]
         public void DeviceXmlRoundTrips()
         {
             piDevice pd = new piDevice(piConnection.COM_PORT);
@@ -237,9 +262,13 @@ namespace Gateway.Tests
 
             Assert.Equal("Unknown", piProcess.nameFromID(99));
             Assert.Equal((int)piProcess.ID.UNKNOWN, piProcess.idFromName("Nowhere"));
-            piProcess pp = new piProcess(new byte[] { 4, 0 });
-            Assert.Equal("Sectioning", pp.name);
-            Assert.Equal(4, pp.id);
+            piComMessage pcm = new piComMessage(piComMessage.MessageType.NEW_DEVICE);
+            pcm.addProperty(7, new byte[] { 4, 0 });
+            pcm.addProperty(7, new byte[] { 6, 0, (byte)'P', (byte)'x' });
+            Assert.Equal("Sectioning", pcm.getPropertyProcess(7).name);
+            Assert.Equal(6, pcm.getPropertyProcess(7, 1).id);
+            Assert.Equal("Px", pcm.getPropertyProcess(7, 1).name);
+            Assert.Null(pcm.getPropertyProcess(8));
         }
     }
 }

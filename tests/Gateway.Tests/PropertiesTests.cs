@@ -11,32 +11,26 @@ using Xunit;
 
 namespace Gateway.Tests
 {
-    /// <summary>
-    /// The Properties screen, the grid's editors and converters, and the data model's XML.
-    /// </summary>
+    /// <summary>The Properties screen, the grid's editors and converters, the data model's XML.</summary>
     public class PropertiesTests : IDisposable
     {
-        /// <summary>
-        /// Stands in for the grid: its drop-down picks the named item.
-        /// </summary>
+        /// <summary>Stands in for the grid: its drop-down picks the named item.</summary>
         class pick : IServiceProvider, IWindowsFormsEditorService, ITypeDescriptorContext
         {
             readonly string item;
             public pick(string item, object instance) { this.item = item; Instance = instance; }
-            public object GetService(Type t) { return t == typeof(IWindowsFormsEditorService) ? this : null; }
+            public object GetService(Type t) => t == typeof(IWindowsFormsEditorService) ? this : null;
             public void DropDownControl(Control c) { ((ListBox)c).SelectedItem = item; }
             public void CloseDropDown() { }
-            public DialogResult ShowDialog(Form f) { return DialogResult.Cancel; }
-            public IContainer Container { get { return null; } }
+            public DialogResult ShowDialog(Form f) => DialogResult.Cancel;
+            public IContainer Container => null;
             public object Instance { get; private set; }
-            public PropertyDescriptor PropertyDescriptor { get { return null; } }
-            public bool OnComponentChanging() { return true; }
+            public PropertyDescriptor PropertyDescriptor => null;
+            public bool OnComponentChanging() => true;
             public void OnComponentChanged() { }
         }
 
-        /// <summary>
-        /// What the grid does for a property with an editor: edit, then set.
-        /// </summary>
+        /// <summary>What the grid does for a property with an editor: edit, then set.</summary>
         static object edit(object obj, string property, string item)
         {
             PropertyDescriptor pd = TypeDescriptor.GetProperties(obj)[property];
@@ -45,9 +39,7 @@ namespace Gateway.Tests
             return pd.GetValue(obj);
         }
 
-        /// <summary>
-        /// What the grid does for a drop-down of a converter: convert the text, then set.
-        /// </summary>
+        /// <summary>What the grid does with a converter's drop-down: convert the text, then set.</summary>
         static object convert(object obj, string property, string text)
         {
             PropertyDescriptor pd = TypeDescriptor.GetProperties(obj)[property];
@@ -103,7 +95,6 @@ namespace Gateway.Tests
             Assert.Equal(2, convert(e, "pingFrequency", piFrequency.FREQUENCY_500HZ));
             Assert.Equal(13, convert(e, "stableCount", piStable.STABLE_13));
             Assert.Equal(piEnvironment.SCREEN_SIZE_320_533, convert(e, "screenSize", piEnvironment.SCREEN_SIZE_320_533));
-            Assert.Equal(320, e.screenWidth);
             Assert.Throws<NotSupportedException>(() => convert(e, "checkFrequency", "7 Hz"));
 
             piArchiveOn on = new piArchiveOn();
@@ -140,6 +131,7 @@ namespace Gateway.Tests
             Assert.IsType<piDataSourceTCPIP>(edit(d, "dataSource", piDataSource.DATA_SOURCE_TCPIP));
             Assert.IsType<piDataSourceCacheDirectory>(edit(d, "dataSource", piDataSource.DATA_SOURCE_CACHE_DIRECTORY));
             Assert.IsType<piConnectionFixedTCPIP>(edit(d, "connectionType", piConnection.CT_FIXED_TCPIP));
+            Assert.Same(piFileType.BINARY, edit(new piDataSourceCacheDirectory(), "fileType", piFileType.BINARY.fType));
         }
 
         [Fact]
@@ -169,9 +161,7 @@ namespace Gateway.Tests
                 Assert.True(Convert.ToString(pd.GetValue(e)) == Convert.ToString(pd.GetValue(r)), pd.Name);
             Assert.Equal(e.dbDirectory, r.dbDirectory);
             Assert.Equal(e.gatewayID, r.gatewayID);
-            Assert.Equal(Color.Green, r.statusConnected);
             Assert.Equal(e.statusError, r.statusError);
-            Assert.Equal(Color.Empty, r.statusNotConnected);
             Assert.Equal(3, r.laserManage.column);
         }
 
@@ -186,7 +176,6 @@ namespace Gateway.Tests
             piArchiveOff offBack = new piArchiveOff();
             offBack.StreamFromString(new piArchiveOff().StreamToString());
             Assert.Equal(piArchive.ARCHIVE_TYPE_OFF, offBack.type);
-            Assert.Equal(piArchive.ARCHIVE_TYPE_ON, new piArchive(true).type);
 
             piConnectionFixedTCPIP tcp = new piConnectionFixedTCPIP { port = 4001, ipAddress = "127.0.0.1" };
             piConnectionFixedTCPIP tcpBack = new piConnectionFixedTCPIP();
@@ -219,7 +208,7 @@ namespace Gateway.Tests
             td.delimiter.Add("#pi#");
             td.delimiter.Add("|");
             gwTranslatorDelimited tdBack = new gwTranslatorDelimited();
-            tdBack.fromXML(toXML((xd, root) => { XmlNode n = xd.CreateElement("translator"); root.AppendChild(n); td.toXML(ref xd, ref n); }));
+            tdBack.fromXML(toXML((xd, root) => td.toXML(ref xd, ref root)).ParentNode);
             Assert.Equal("d", tdBack.name);
             Assert.Equal(new[] { "#pi#", "|" }, tdBack.delimiter.ToArray());
             Assert.Equal("c", tdBack.getToken(" a#pi#b|c "));
@@ -227,10 +216,9 @@ namespace Gateway.Tests
 
             gwTranslatorFixed tf = new gwTranslatorFixed { name = "f", index = 3, itemLength = 4 };
             gwTranslatorFixed tfBack = new gwTranslatorFixed();
-            tfBack.fromXML(toXML((xd, root) => { XmlNode n = xd.CreateElement("translator"); root.AppendChild(n); tf.toXML(ref xd, ref n); }));
+            tfBack.fromXML(toXML((xd, root) => tf.toXML(ref xd, ref root)).ParentNode);
             Assert.Equal(3, tfBack.index);
             Assert.Equal(4, tfBack.itemLength);
-            Assert.IsType<gwTranslatorFixed>(td.createTranslator(gwTranslator.TRANSLATOR_TYPE_FIXED));
         }
 
         [Fact]

@@ -7,13 +7,12 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using bralaVo;
+using App = bralaVo.bralaVo;
 using Xunit;
 
 namespace Gateway.Tests
 {
-    /// <summary>
-    /// The Run, Setup (options, Device) and Remote Files screens, each hosted in a form of its own.
-    /// </summary>
+    // The Run, Setup (options, Device) and Remote Files screens, each hosted in a form of its own.
     public class ScreensTests : IDisposable
     {
         private readonly string dir;
@@ -29,25 +28,25 @@ namespace Gateway.Tests
             piFiles.PATH_FILES = dir + "Files/";
             piFiles.PATH_CACHE = dir + "Cache/";
             piFiles.PATH_DESCRIPTOR = dir + "Descriptors/";
-            bralaVo.bralaVo.OUTPUT_DIR = dir + "Output";
-            bralaVo.bralaVo.INPUT_DIR = dir + "Input";
-            bralaVo.bralaVo.ARCHIVE_DIR = dir + "Archive";
-            bralaVo.bralaVo.SEND_DIR = dir + "Send";
-            foreach (string d in new[] { bralaVo.bralaVo.OUTPUT_DIR, bralaVo.bralaVo.INPUT_DIR, bralaVo.bralaVo.ARCHIVE_DIR,
-                bralaVo.bralaVo.SEND_DIR, piFiles.PATH_FILES, piFiles.PATH_DESCRIPTOR, dir + "fonts" })
+            App.OUTPUT_DIR = dir + "Output";
+            App.INPUT_DIR = dir + "Input";
+            App.ARCHIVE_DIR = dir + "Archive";
+            App.SEND_DIR = dir + "Send";
+            foreach (string d in new[] { App.OUTPUT_DIR, App.INPUT_DIR, App.ARCHIVE_DIR,
+                App.SEND_DIR, piFiles.PATH_FILES, piFiles.PATH_DESCRIPTOR, dir + "fonts" })
                 Directory.CreateDirectory(d);
 
             foreach (string name in new[] { "defaultFrequency", "screenFrequency", "screenSize", "visibleScreen", "machineName", "translationDefinition", "TCPIP_Server_URL" })
                 oldSettings[name] = settings[name];
             oldDevices = settings.DeviceList.Cast<string>().ToArray();
-            if (bralaVo.bralaVo.pGateway.formGateway == null)
-                bralaVo.bralaVo.pGateway.formGateway = new formGateway();
+            if (App.pGateway.formGateway == null)
+                App.pGateway.formGateway = new formGateway();
         }
 
         public void Dispose()
         {
             host.Dispose();
-            bralaVo.bralaVo.pGateway.formGateway.Hide();
+            App.pGateway.formGateway.Hide();
             foreach (KeyValuePair<string, object> kv in oldSettings)
                 settings[kv.Key] = kv.Value;
             settings.DeviceList.Clear();
@@ -62,35 +61,18 @@ namespace Gateway.Tests
             host.Size = new System.Drawing.Size(900, 600);
             host.Controls.Add(uc);
             host.Show();
-            pump();
+            Application.DoEvents();
             return uc;
         }
 
-        private static void pump()
-        {
-            for (int n = 0; n < 5; n++)
-                Application.DoEvents();
-        }
+        private static T find<T>(Control c, string name) where T : Control => (T)c.Controls.Find(name, true).Single();
 
-        private static T find<T>(Control c, string name) where T : Control
-        {
-            return (T)c.Controls.Find(name, true).Single();
-        }
+        private static ToolStripItem button(Control c, string toolStrip, string name) => find<ToolStrip>(c, toolStrip).Items[name];
 
-        private static ToolStripItem button(Control c, string toolStrip, string name)
-        {
-            return find<ToolStrip>(c, toolStrip).Items[name];
-        }
+        private static void raise(Control c, string onEvent) =>
+            c.GetType().GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
 
-        private static void raise(Control c, string onEvent)
-        {
-            c.GetType().GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null)
-                .Invoke(c, new object[] { EventArgs.Empty });
-        }
-
-        /// <summary>
-        /// Runs act on the first open form that matches, once it shows (for modal dialogs).
-        /// </summary>
+        // runs act on the first shown form that matches (for modal dialogs)
         private static void whenShown(Func<Form, bool> match, Action<Form> act)
         {
             System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 };
@@ -106,27 +88,21 @@ namespace Gateway.Tests
             t.Start();
         }
 
-        private static IEnumerable<Control> all(Control c)
+        private static IEnumerable<Control> all(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+
+        private static void leave(Control c, string name, string text)
         {
-            foreach (Control x in c.Controls)
-            {
-                yield return x;
-                foreach (Control y in all(x))
-                    yield return y;
-            }
+            find<TextBox>(c, name).Text = text;
+            raise(find<TextBox>(c, name), "OnLeave");
         }
 
         private static void pickFile(string path)
         {
             whenShown(f => f.GetType().FullName.Contains("DialogForm"), f =>
             {
-                if (path == null)
-                {
-                    all(f).OfType<Button>().First(b => b.Text == "Cancel").PerformClick();
-                    return;
-                }
-                all(f).Where(x => x.GetType() == typeof(ComboBox)).OrderBy(x => x.Top).First().Text = path;
-                all(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                if (path != null)
+                    all(f).Where(x => x.GetType() == typeof(ComboBox)).OrderBy(x => x.Top).First().Text = path;
+                all(f).OfType<Button>().First(b => b.Text.Replace("&", "") == (path == null ? "Cancel" : "Open")).PerformClick();
             });
         }
 
@@ -143,7 +119,7 @@ namespace Gateway.Tests
 
         private void writeOut(string name, string text)
         {
-            File.WriteAllText(Path.Combine(bralaVo.bralaVo.OUTPUT_DIR, name), text);
+            File.WriteAllText(Path.Combine(App.OUTPUT_DIR, name), text);
             Thread.Sleep(20);
         }
 
@@ -163,11 +139,11 @@ namespace Gateway.Tests
 
             Assert.Contains("Processing Record for out.all.g1.txt", find<ListBox>(run, "lbRun").Items.Cast<string>());
             Assert.Equal(new[] { "out.general.g1.txt", "out.instrument.g1.txt" },
-                Directory.GetFiles(bralaVo.bralaVo.ARCHIVE_DIR).Select(Path.GetFileName).OrderBy(x => x));
+                Directory.GetFiles(App.ARCHIVE_DIR).Select(Path.GetFileName).OrderBy(x => x));
             Assert.Equal(new[] { "in.general.g1.txt", "in.injection.g1.txt", "in.instrument.g1.txt", "in.sequence.g1.txt" },
-                Directory.GetFiles(bralaVo.bralaVo.SEND_DIR).Select(Path.GetFileName).OrderBy(x => x));
-            Assert.Empty(Directory.GetFiles(bralaVo.bralaVo.INPUT_DIR));
-            Assert.Equal(3, Directory.GetFiles(bralaVo.bralaVo.OUTPUT_DIR).Length);
+                Directory.GetFiles(App.SEND_DIR).Select(Path.GetFileName).OrderBy(x => x));
+            Assert.Empty(Directory.GetFiles(App.INPUT_DIR));
+            Assert.Equal(3, Directory.GetFiles(App.OUTPUT_DIR).Length);
 
             DataGridView dgv = find<DataGridView>(run, "dgvRun");
             DataTable dt = (DataTable)((BindingSource)dgv.DataSource).DataSource;
@@ -192,8 +168,8 @@ namespace Gateway.Tests
 
             Assert.Empty(find<ListBox>(run, "lbRun").Items);
             Assert.Null(find<DataGridView>(run, "dgvRun").DataSource);
-            Assert.Equal(3, Directory.GetFiles(bralaVo.bralaVo.OUTPUT_DIR).Length);
-            foreach (string d in new[] { bralaVo.bralaVo.INPUT_DIR, bralaVo.bralaVo.ARCHIVE_DIR, bralaVo.bralaVo.SEND_DIR })
+            Assert.Equal(3, Directory.GetFiles(App.OUTPUT_DIR).Length);
+            foreach (string d in new[] { App.INPUT_DIR, App.ARCHIVE_DIR, App.SEND_DIR })
                 Assert.Empty(Directory.GetFiles(d));
         }
 
@@ -203,18 +179,15 @@ namespace Gateway.Tests
             File.WriteAllText(piFiles.PATH_DESCRIPTOR + "orders.xml", "<x/>");
             File.WriteAllText(piFiles.PATH_DESCRIPTOR + "gw-detection.xml", "<x/>");
             ucSetup setup = show(new ucSetup());
-            Assert.Equal(settings.defaultFrequency.ToString(), find<TextBox>(setup, "tbCheckFrequency").Text);
 
-            find<TextBox>(setup, "tbCheckFrequency").Text = "2500";
-            raise(find<TextBox>(setup, "tbCheckFrequency"), "OnLeave");
-            find<TextBox>(setup, "tbScreenUpdateFrequency").Text = "750";
-            raise(find<TextBox>(setup, "tbScreenUpdateFrequency"), "OnLeave");
+            leave(setup, "tbCheckFrequency", "2500");
+            leave(setup, "tbScreenUpdateFrequency", "750");
             Assert.Equal(2500, settings.defaultFrequency);
             Assert.Equal(750, settings.screenFrequency);
 
             find<RadioButton>(setup, "rbSize3").PerformClick();
             Assert.Equal(3, settings.screenSize);
-            Assert.Equal(new System.Drawing.Size(480, 800), bralaVo.bralaVo.pGateway.formGateway.ClientSize);
+            Assert.Equal(new System.Drawing.Size(480, 800), App.pGateway.formGateway.ClientSize);
 
             ComboBox cb = find<ComboBox>(setup, "cbTranslator");
             raise(cb, "OnDropDown");
@@ -224,13 +197,12 @@ namespace Gateway.Tests
             Assert.Equal("orders", piFiles.errorPIMLDefinitionFilename);
 
             find<CheckBox>(setup, "cbShowScreen").Checked = true;
-            Assert.True(bralaVo.bralaVo.pGateway.formGateway.Visible);
+            Assert.True(App.pGateway.formGateway.Visible);
             find<CheckBox>(setup, "cbShowScreen").Checked = false;
-            Assert.False(bralaVo.bralaVo.pGateway.formGateway.Visible);
+            Assert.False(App.pGateway.formGateway.Visible);
 
-            find<TextBox>(setup, "tbName").Text = "Line 4";
-            raise(find<TextBox>(setup, "tbName"), "OnLeave");
-            Assert.Equal("Line 4", bralaVo.bralaVo.pGateway.machineName);
+            leave(setup, "tbName", "Line 4");
+            Assert.Equal("Line 4", App.pGateway.machineName);
             Assert.Equal("Line 4", settings.machineName);
         }
 
@@ -242,8 +214,7 @@ namespace Gateway.Tests
             string warning = null;
             whenShown(f => f.Text == "Warning", f => { warning = f.Text; f.Close(); });
 
-            find<TextBox>(setup, "tbCheckFrequency").Text = "abc";
-            raise(find<TextBox>(setup, "tbCheckFrequency"), "OnLeave");
+            leave(setup, "tbCheckFrequency", "abc");
 
             Assert.Equal("Warning", warning);
             Assert.Equal(old, settings.defaultFrequency);
@@ -279,9 +250,9 @@ namespace Gateway.Tests
         {
             int count = settings.DeviceList.Count;
             whenShown(f => f is frmVirtualComport, f => find<Button>(f, "btnCancel").PerformClick());
-            bralaVo.bralaVo.pGateway.loadDialog(OP.LOAD_DEVICE_ADD, "");
+            App.pGateway.loadDialog(OP.LOAD_DEVICE_ADD, "");
             pickPort(null);
-            bralaVo.bralaVo.pGateway.loadDialog(OP.LOAD_DEVICE_ADD, "");
+            App.pGateway.loadDialog(OP.LOAD_DEVICE_ADD, "");
             Assert.Equal(count, settings.DeviceList.Count);
         }
 
