@@ -65,7 +65,7 @@ namespace bralaVo
         public static void createDataFolders()
         {
             foreach (string dir in new string[] { OUTPUT_DIR, INPUT_DIR, ARCHIVE_DIR, SEND_DIR,
-                piFiles.PATH_FILES, piFiles.PATH_CACHE, piFiles.PATH_DESCRIPTOR })
+                piFiles.PATH_FILES, piFiles.PATH_FILES + @"../fonts", piFiles.PATH_CACHE, piFiles.PATH_DESCRIPTOR })
             {
                 if (!Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
