@@ -133,7 +133,7 @@ namespace bralaVo
         public void addOutputFile(piDevice device, string name, string content)
         {
             Directory.CreateDirectory(bralaVo.OUTPUT_DIR);
-            File.WriteAllText(Path.Combine(bralaVo.OUTPUT_DIR, Path.GetFileName(name)), content);
+            File.WriteAllText(Path.Combine(bralaVo.OUTPUT_DIR, name), content);
             bralaVo.Debug("Saved " + name + " from " + device.Name);
         }
 

@@ -119,7 +119,7 @@ namespace Gateway.Tests
         private string output(string name)
         {
             string path = Path.Combine(bralaVo.bralaVo.OUTPUT_DIR, name);
-            return SpinWait.SpinUntil(() => File.Exists(path), 5000) ? File.ReadAllText(path) : null;
+            return SpinWait.SpinUntil(() => File.Exists(path) && new FileInfo(path).Length > 0, 5000) ? File.ReadAllText(path) : null;
         }
 
         [Fact]
