@@ -22,24 +22,7 @@ namespace bralaVo
         /// </summary>
         public void updateScreenSize()
         {
-            if (Properties.Settings.Default.screenSize == 1)
-            {
-                Properties.Settings.Default.screenWidth = bralaVo.DEFAULT_SCREEN_WIDTH;
-                Properties.Settings.Default.screenHeight = bralaVo.DEFAULT_SCREEN_HEIGHT;
-            }
-
-            if (Properties.Settings.Default.screenSize == 2)
-            {
-                Properties.Settings.Default.screenWidth = (int)(bralaVo.DEFAULT_SCREEN_WIDTH * 1.5);
-                Properties.Settings.Default.screenHeight = (int)(bralaVo.DEFAULT_SCREEN_HEIGHT * 1.5);
-            }
-
-            if (Properties.Settings.Default.screenSize == 3)
-            {
-                Properties.Settings.Default.screenWidth = bralaVo.DEFAULT_SCREEN_WIDTH * 2;
-                Properties.Settings.Default.screenHeight = bralaVo.DEFAULT_SCREEN_HEIGHT * 2;
-            }
-
+            ucSetup.updateScreenSize();
             this.ClientSize = new Size(Properties.Settings.Default.screenWidth, Properties.Settings.Default.screenHeight);
         }
 

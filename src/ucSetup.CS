@@ -69,7 +69,7 @@ namespace bralaVo
                 Directory.CreateDirectory(dirPath);
         }
 
-        private void updateScreenSize()
+        public static void updateScreenSize()
         {
             if (Properties.Settings.Default.screenSize == 1)
             {
