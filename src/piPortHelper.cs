@@ -219,6 +219,12 @@ namespace bralaVo
                         if (diInstanceId.ToString() == instanceId)
                             return i;
                     }
+                    else if (Marshal.GetLastWin32Error() == ERROR_INSUFFICIENT_BUFFER)
+                    {
+                        // this device's id is longer than the first one's: grow the buffer, read it again
+                        diInstanceId.Capacity = (int)needed + 1;
+                        i--;
+                    }
                 }
                 catch (Exception e)
                 {
