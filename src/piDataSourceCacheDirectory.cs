@@ -435,7 +435,9 @@ namespace bralaVo
                     }
                     break;
                 case (int)outputModeType.SEND_OBJECT:
-                    // Should not need to do anything here
+                    // The pending copy is out: wait for the other side's result
+                    outputMode = (int)outputModeType.WAIT_PENDING;
+                    log.addDebug("State = WAIT_PENDING");
                     break;
                 case (int)outputModeType.WAIT_PENDING:
                     pendingResult = outputFiles.ResultsFirstInt();

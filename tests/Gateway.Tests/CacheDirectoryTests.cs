@@ -129,5 +129,25 @@ public class CacheDirectoryTests : IDisposable
         Assert.Equal(0, output.ResultsFirstInt());
         output.clearResults();
         Assert.False(output.resultsExist());
+
+        // the source's output side, polled: a pending copy, its result, the other side's delete, the next copy
+        output.clearPending();
+        piDataSourceCacheDirectory s = source(dir);
+        File.WriteAllText(Path.Combine(output.directory, "alpha_batch_0001.id"), "c");
+        Thread.Sleep(50);
+        File.WriteAllText(Path.Combine(output.directory, "beta_batch_0002.id"), "d");
+        s.checkOutput("test");
+        s.checkOutput("test");
+        Assert.True(File.Exists(Path.Combine(output.directory, "alpha_batch_0001.pending")));
+        File.WriteAllText(Path.Combine(output.directory, "r1.result"), "1");
+        s.checkOutput("test");
+        Assert.Equal(1, s.pendingResult);
+        Assert.False(output.resultsExist());
+        s.checkOutput("test");
+        Assert.True(File.Exists(Path.Combine(output.directory, "beta_batch_0002.id")));
+        File.Delete(Path.Combine(output.directory, "alpha_batch_0001.pending"));
+        s.checkOutput("test");
+        s.checkOutput("test");
+        Assert.True(File.Exists(Path.Combine(output.directory, "beta_batch_0002.pending")));
     }
 }
