@@ -48,6 +48,7 @@ namespace bralaVo
                     bs = new BindingSource(dt, "");
 
                     // Create DataGridView column
+                    dgvRun.DataSource = null;
                     dgvRun.ColumnCount = 2;
 
                     // Set column headers datagridview
@@ -350,6 +351,7 @@ namespace bralaVo
                 fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + fileName + ".txt");
                 fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.injection." + fileName + ".txt");
             }
+            File.Delete(bralaVo.OUTPUT_DIR + @"\" + "out.sync." + fileName + ".txt");
         }
         #endregion
 
@@ -386,13 +388,6 @@ namespace bralaVo
                     s = "";
                 if (r.Match(s).Success == true)
                 {
-                    if (lbRun.Items.Count > 0)
-                        s = (string)lbRun.Items[0];
-                    else
-                        s = "";
-                }
-                if (r.Match(s).Success == true)
-                {
                     // Do file stuff
                     s = filename = getNextFile();
                     // If this is the case, we don't have a general record in our list to send.
@@ -402,6 +397,7 @@ namespace bralaVo
                             lbRun.Visible = true;
                         else
                             tvInfo.Visible = true;
+                        dgvRun.Visible = true;
                         if (!string.IsNullOrEmpty(s))
                         {
                             lbRun.Items.Add("Record update requested for " + s + " but unable to process...");

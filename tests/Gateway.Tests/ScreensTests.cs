@@ -36,7 +36,7 @@ namespace Gateway.Tests
                 App.SEND_DIR, piFiles.PATH_FILES, piFiles.PATH_DESCRIPTOR, dir + "fonts" })
                 Directory.CreateDirectory(d);
 
-            foreach (string name in new[] { "defaultFrequency", "screenFrequency", "screenSize", "visibleScreen", "machineName", "translationDefinition", "TCPIP_Server_URL" })
+            foreach (string name in new[] { "defaultFrequency", "screenFrequency", "screenSize", "visibleScreen", "machineName", "translationDefinition", "TCPIP_Server_URL", "screenWidth", "screenHeight" })
                 oldSettings[name] = settings[name];
             oldDevices = settings.DeviceList.Cast<string>().ToArray();
             if (App.pGateway.formGateway == null)
@@ -124,53 +124,47 @@ namespace Gateway.Tests
         }
 
         [Fact]
-        public void runProcessesOldestRecordGroupAndTypeFlipsDirection()
+        public void runProcessesRecordGroupsOldestFirstAndTypeFlipsDirection()
         {
-            writeOut("out.sync.g1.txt", "");
-            writeOut("out.sync.g2.txt", "");
-            writeOut("out.sync.g3.txt", "");
+            foreach (string g in new[] { "g1", "g2", "g3", "g4" })
+                writeOut("out.sync." + g + ".txt", "");
             writeOut("out.general.g1.txt", "S-001|Lot, 7\nsecond line");
             writeOut("out.instrument.g1.txt", "HPLC-1|C18");
             writeOut("out.sequence.g1.txt", "seq 1");
             writeOut("out.injection.g1.txt", "inj|1");
+            foreach (string kind in new[] { "general", "instrument", "sequence", "injection" })
+                writeOut("out." + kind + ".g2.txt", kind == "general" ? "S-002" : "GC-2");
             ucRun run = show(new ucRun());
 
             run.addToList("");
 
-            Assert.Contains("Processing Record for out.all.g1.txt", find<ListBox>(run, "lbRun").Items.Cast<string>());
+            Assert.Equal(new[] { "Processing Record for out.all.g1.txt" }, find<ListBox>(run, "lbRun").Items.Cast<string>());
             Assert.Equal(new[] { "out.general.g1.txt", "out.instrument.g1.txt" },
                 Directory.GetFiles(App.ARCHIVE_DIR).Select(Path.GetFileName).OrderBy(x => x));
             Assert.Equal(new[] { "in.general.g1.txt", "in.injection.g1.txt", "in.instrument.g1.txt", "in.sequence.g1.txt" },
                 Directory.GetFiles(App.SEND_DIR).Select(Path.GetFileName).OrderBy(x => x));
             Assert.Empty(Directory.GetFiles(App.INPUT_DIR));
-            Assert.Equal(3, Directory.GetFiles(App.OUTPUT_DIR).Length);
-
+            Assert.False(File.Exists(Path.Combine(App.OUTPUT_DIR, "out.sync.g1.txt")));
             DataGridView dgv = find<DataGridView>(run, "dgvRun");
-            DataTable dt = (DataTable)((BindingSource)dgv.DataSource).DataSource;
-            Assert.Equal(new[] { "S-001", "Lot 7", "HPLC-1", "C18" }, dt.Rows.Cast<DataRow>().Select(r => (string)r["Data"]));
-            Assert.All(dt.Rows.Cast<DataRow>(), r => Assert.Equal("toSend", r["Direction"]));
+            Func<DataTable> dt = () => (DataTable)((BindingSource)dgv.DataSource).DataSource;
+            Assert.Equal(new[] { "S-001", "Lot 7", "HPLC-1", "C18" }, dt().Rows.Cast<DataRow>().Select(r => (string)r["Data"]));
+
+            // the next tick takes the next group; then two sync files are not a group
+            run.addToList("");
+            run.addToList("");
+            Assert.Equal(new[] { "Processing Record for out.all.g1.txt", "Processing Record for out.all.g2.txt" },
+                find<ListBox>(run, "lbRun").Items.Cast<string>());
+            Assert.Equal(8, Directory.GetFiles(App.SEND_DIR).Length);
+            Assert.Equal(new[] { "out.sync.g3.txt", "out.sync.g4.txt" },
+                Directory.GetFiles(App.OUTPUT_DIR).Select(Path.GetFileName).OrderBy(x => x));
+
+            Assert.True(dgv.Visible);
+            DataTable last = dt();
+            Assert.Equal(new[] { "S-002", "GC-2" }, last.Rows.Cast<DataRow>().Select(r => (string)r["Data"]));
+            Assert.All(last.Rows.Cast<DataRow>(), r => Assert.Equal("toSend", r["Direction"]));
 
             button(run, "tsData", "tsbDataDirection").PerformClick();
-            Assert.All(dt.Rows.Cast<DataRow>(), r => Assert.Equal("fromLIS", r["Direction"]));
-        }
-
-        [Fact]
-        public void runLeavesFoldersAloneWithoutACompleteGroup()
-        {
-            ucRun run = show(new ucRun());
-            run.addToList("");
-
-            // two sync files are not a group yet
-            writeOut("out.sync.g1.txt", "");
-            writeOut("out.sync.g2.txt", "");
-            writeOut("out.general.g1.txt", "S-001");
-            run.addToList("");
-
-            Assert.Empty(find<ListBox>(run, "lbRun").Items);
-            Assert.Null(find<DataGridView>(run, "dgvRun").DataSource);
-            Assert.Equal(3, Directory.GetFiles(App.OUTPUT_DIR).Length);
-            foreach (string d in new[] { App.INPUT_DIR, App.ARCHIVE_DIR, App.SEND_DIR })
-                Assert.Empty(Directory.GetFiles(d));
+            Assert.All(last.Rows.Cast<DataRow>(), r => Assert.Equal("fromLIS", r["Direction"]));
         }
 
         [Fact]
