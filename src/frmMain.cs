@@ -78,6 +78,7 @@ namespace bralaVo
         private void frmMain_FormClosed(object sender, FormClosedEventArgs e)
         {
             piEnvironment.environment.Save();
+            Properties.Settings.Default.Save();
         }
 
         private void tcMain_SelectedIndexChanged(object sender, EventArgs e)

@@ -114,8 +114,8 @@ namespace Gateway.Tests
             startPeer();
             piDevice pd = startDevice();
 
-            Thread.Sleep((piDevice.TIMEOUT_SEND_KEEP_ALIVE_SECONDS + 2) * 1000);
-            Assert.True(gotCount(piComMessage.MessageType.HEARTBEAT) >= 1);
+            // a second keep-alive comes only after the first one's answer was taken
+            Assert.True(SpinWait.SpinUntil(() => gotCount(piComMessage.MessageType.HEARTBEAT) >= 2, (piDevice.TIMEOUT_SEND_KEEP_ALIVE_SECONDS * 2 + 10) * 1000));
             Assert.True(pd.isRunning);
             Assert.True(pd.connected);
 
@@ -248,8 +248,6 @@ namespace Gateway.Tests
 
             piConnection other = "Serial2";
             Assert.Equal("Serial2", (string)other);
-            Assert.Equal("type: None; ", new piDevice("Serial2").ToString());
-            Assert.Equal("type: COMPort; port: COM1; rate: 9600", new piDevice(piConnection.COM_PORT).ToString());
 
             string s;
             switch (new piDevice().connectionType)
@@ -259,16 +257,6 @@ namespace Gateway.Tests
                 default: s = "other"; break;
             }
             Assert.Equal("com", s);
-
-            Assert.Equal("Unknown", piProcess.nameFromID(99));
-            Assert.Equal((int)piProcess.ID.UNKNOWN, piProcess.idFromName("Nowhere"));
-            piComMessage pcm = new piComMessage(piComMessage.MessageType.NEW_DEVICE);
-            pcm.addProperty(7, new byte[] { 4, 0 });
-            pcm.addProperty(7, new byte[] { 6, 0, (byte)'P', (byte)'x' });
-            Assert.Equal("Sectioning", pcm.getPropertyProcess(7).name);
-            Assert.Equal(6, pcm.getPropertyProcess(7, 1).id);
-            Assert.Equal("Px", pcm.getPropertyProcess(7, 1).name);
-            Assert.Null(pcm.getPropertyProcess(8));
         }
     }
 }

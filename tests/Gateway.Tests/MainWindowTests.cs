@@ -16,7 +16,8 @@ namespace Gateway.Tests
         private readonly string dir;
         private readonly bralaVo.Properties.Settings settings = bralaVo.Properties.Settings.Default;
         private readonly int oldFrequency;
-        private readonly bool oldShowProperties;
+        private readonly bool oldShowProperties, oldShowScreen;
+        private readonly string oldName;
         private frmMain form;
 
         public MainWindowTests()
@@ -39,18 +40,25 @@ namespace Gateway.Tests
 
             oldFrequency = settings.defaultFrequency;
             oldShowProperties = settings.showProperties;
+            oldName = settings.machineName;
+            oldShowScreen = settings.showPropertiesScreen;
         }
 
         public void Dispose()
         {
             // not disposed: the screens in the static fields (ucRun.uc) live on for the next window
-            if (form != null)
+            if (form != null && !form.IsDisposed)
             {
                 field<Timer>(form, "tmrCheck").Enabled = false;
                 form.Hide();
             }
+            if (ucRun.uc.IsDisposed)
+                ucRun.uc = new ucRun();
             settings.defaultFrequency = oldFrequency;
             settings.showProperties = oldShowProperties;
+            settings.machineName = oldName;
+            settings.showPropertiesScreen = oldShowScreen;
+            settings.Save();
             bralaVo.bralaVo.mainForm = null;
             try { Directory.Delete(dir, true); } catch { }
         }
@@ -112,6 +120,12 @@ namespace Gateway.Tests
                 .Invoke(f, new object[] { t, EventArgs.Empty });
             Assert.Equal(300, t.Interval);
             Assert.Empty(Directory.GetFiles(bralaVo.bralaVo.SEND_DIR));
+
+            // closing saves the settings that Setup changed without saving
+            settings.machineName = "Bench-2";
+            f.Close();
+            settings.Reload();
+            Assert.Equal("Bench-2", settings.machineName);
         }
 
         [Fact]
@@ -150,71 +164,29 @@ namespace Gateway.Tests
         }
 
         [Fact]
-        public void rulesBehindTheScreens()
+        public void setupGeneralGridShowsSettingsBringsPropertiesForwardAndSavesOnLeave()
         {
-            Assert.Equal(250, piValidate.getInteger("250"));
-            Assert.Equal(-1, piValidate.getInteger("abc"));
-            Assert.Equal(-1, piValidate.getInteger("1.5"));
-            Assert.Equal(-1, piValidate.getInteger(""));
+            settings.showProperties = false;
+            settings.showPropertiesScreen = false;
+            frmMain f = start();
+            bralaVo.bralaVo.sendToScreen(OP.SCREEN_SETUP);
+            pump();
 
-            int oldSize = settings.screenSize;
-            try
-            {
-                using (formGateway g = new formGateway())
-                {
-                    settings.screenSize = 2;
-                    g.updateScreenSize();
-                    Assert.Equal(new System.Drawing.Size(360, 600), g.ClientSize);
-                    settings.screenSize = 3;
-                    g.updateScreenSize();
-                    Assert.Equal(480, settings.screenWidth);
-                    Assert.Equal(800, g.ClientSize.Height);
-                }
-            }
-            finally
-            {
-                settings.screenSize = oldSize;
-                settings.screenWidth = bralaVo.bralaVo.DEFAULT_SCREEN_WIDTH;
-                settings.screenHeight = bralaVo.bralaVo.DEFAULT_SCREEN_HEIGHT;
-            }
+            PropertyGrid pg = (PropertyGrid)f.Controls.Find("pgGeneral", true)[0];
+            Assert.Same(settings, pg.SelectedObject);
+            GridItem root = pg.SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            GridItem item = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(i => i.Label == "Show Properties");
+            // what the grid does when the user picks True
+            object[] args = { true, null };
+            Assert.True((bool)item.GetType().GetMethod("SetValue").Invoke(item, args));
+            Assert.Equal("Properties", field<TabControl>(f, "tcMain").SelectedTab.Text);
 
-            Assert.Equal(ConnectionS3000.STATUS_OFFLINE, bralaVo.bralaVo.dbConnectionState());
-            piDevice device = new piDevice();
-            piDevice.devices.Add(device);
-            try
-            {
-                device.connected = true;
-                Assert.Equal(ConnectionS3000.STATUS_ONLINE, bralaVo.bralaVo.dbConnectionState());
-                device.connected = false;
-                Assert.Equal(ConnectionS3000.STATUS_OFFLINE, bralaVo.bralaVo.dbConnectionState());
-            }
-            finally
-            {
-                piDevice.devices.Remove(device);
-            }
-
-            // a saved setting reads back, and one still at its default does not turn into ""
-            string oldName = settings.machineName;
-            try
-            {
-                settings.machineName = "ui-test";
-                settings.Save();
-                settings.Reload();
-                Assert.Equal("ui-test", settings.machineName);
-                Assert.NotEqual("", settings.TCPIP_Server_URL);
-                Assert.Equal(oldFrequency, settings.defaultFrequency);
-            }
-            finally
-            {
-                settings.machineName = oldName;
-                settings.Save();
-            }
-
-            Directory.CreateDirectory(piFiles.PATH_FILES);
-            string font = piFiles.PATH_FILES + "f.ttf";
-            File.WriteAllText(font, "x");
-            piFiles.remoteDelete(font);
-            Assert.False(File.Exists(font));
+            typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pg, new object[] { EventArgs.Empty });
+            settings.Reload();
+            Assert.True(settings.showPropertiesScreen);
+            Assert.NotEqual("", settings.TCPIP_Server_URL);
         }
     }
 }

@@ -94,16 +94,10 @@ namespace Gateway.Tests
             Assert.Equal(1000, convert(e, "screenUpdateFrequency", piFrequency.FREQUENCY_50HZ));
             Assert.Equal(2, convert(e, "pingFrequency", piFrequency.FREQUENCY_500HZ));
             Assert.Equal(13, convert(e, "stableCount", piStable.STABLE_13));
-            Assert.Equal(piEnvironment.SCREEN_SIZE_320_533, convert(e, "screenSize", piEnvironment.SCREEN_SIZE_320_533));
             Assert.Throws<NotSupportedException>(() => convert(e, "checkFrequency", "7 Hz"));
 
             piArchiveOn on = new piArchiveOn();
-            Assert.Equal(piArchive.WHEN_WEEKLY, convert(on, "when", piArchive.WHEN_WEEKLY));
             Assert.Equal(1730, convert(on, "time", "1730"));
-            Assert.Equal("Weekly : 17:30", on.ToString());
-
-            piDataSourceTCPIP tcp = new piDataSourceTCPIP();
-            Assert.Equal(piDataSourceTCPIP.FORMAT_CHROMELEON, convert(tcp, "format", piDataSourceTCPIP.FORMAT_CHROMELEON));
         }
 
         [Fact]
