@@ -79,6 +79,7 @@ namespace bralaVo
         {
             piEnvironment.environment.Save();
             Properties.Settings.Default.Save();
+            piDevice.closeAll();
         }
 
         private void tcMain_SelectedIndexChanged(object sender, EventArgs e)

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using bralaVo;
@@ -17,7 +19,7 @@ namespace Gateway.Tests
         private readonly bralaVo.Properties.Settings settings = bralaVo.Properties.Settings.Default;
         private readonly int oldFrequency;
         private readonly bool oldShowProperties, oldShowScreen;
-        private readonly string oldName;
+        private readonly string oldName, oldUrl;
         private frmMain form;
 
         public MainWindowTests()
@@ -42,6 +44,7 @@ namespace Gateway.Tests
             oldShowProperties = settings.showProperties;
             oldName = settings.machineName;
             oldShowScreen = settings.showPropertiesScreen;
+            oldUrl = settings.TCPIP_Server_URL;
         }
 
         public void Dispose()
@@ -58,7 +61,10 @@ namespace Gateway.Tests
             settings.showProperties = oldShowProperties;
             settings.machineName = oldName;
             settings.showPropertiesScreen = oldShowScreen;
+            settings.TCPIP_Server_URL = oldUrl;
             settings.Save();
+            piDevice.devices.Clear();
+            piDevice.currentDevice = null;
             bralaVo.bralaVo.mainForm = null;
             try { Directory.Delete(dir, true); } catch { }
         }
@@ -121,11 +127,28 @@ namespace Gateway.Tests
             Assert.Equal(300, t.Interval);
             Assert.Empty(Directory.GetFiles(bralaVo.bralaVo.SEND_DIR));
 
-            // closing saves the settings that Setup changed without saving
-            settings.machineName = "Bench-2";
-            f.Close();
+            // closing saves the settings that Setup changed without saving, and closes the connected device
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            settings.TCPIP_Server_URL = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            bralaVo.bralaVo.pGateway.connectToServer();
+            MemoryStream got = new MemoryStream();
+            using (TcpClient device = listener.AcceptTcpClient())
+            {
+                listener.Stop();
+                settings.machineName = "Bench-2";
+                f.Close();
+                // the gateway has ended the link when Close returns, long before a keep-alive would time out
+                device.GetStream().ReadTimeout = 1000;
+                device.GetStream().CopyTo(got);
+            }
             settings.Reload();
             Assert.Equal("Bench-2", settings.machineName);
+            byte[] sent = got.ToArray();
+            int last = 0;
+            for (int at = 0; at < sent.Length; at += 24 + ((sent[at + 6] << 24) | (sent[at + 7] << 16) | (sent[at + 8] << 8) | sent[at + 9]))
+                last = at;
+            Assert.Equal(new piComMessage(piComMessage.MessageType.CLOSE_CONNECTION, "").getMessageType(), sent[last + 10]);
         }
 
         [Fact]
