@@ -124,11 +124,13 @@ namespace bralaVo
             {
                 byte thisProp = payload[index++];
                 if (index >= payload.Length) return null;
-                byte length = payload[index++];
+                int length = payload[index++];
                 if (length == 104)
                 {
-                    if (index >= payload.Length) return null;
-                    length = payload[index++];
+                    // the escape: the length follows in 4 bytes
+                    if (index + 4 > payload.Length) return null;
+                    length = BitConverter.ToInt32(payload, index);
+                    index += 4;
                 }
                 if (length > payload.Length - index) return null;
                 if (thisProp.Equals(propID))
@@ -176,6 +178,7 @@ namespace bralaVo
         public Point getPropertyPoint(byte propID, int index = 0)
         {
             byte[] data = getProperty(propID, index);
+            if (data == null) return Point.Empty;
             ushort x = BitConverter.ToUInt16(data, 0);
             ushort y = BitConverter.ToUInt16(data, 2);
             return new Point(x, y);
@@ -244,7 +247,8 @@ namespace bralaVo
         {
             byte[] propStart = new byte[3];
             byte plen = (byte)v.Length;
-            if (plen < 252)
+            // a length that equals the escape (104) or takes more than a byte goes after the escape
+            if (v.Length < 252 && plen != 104)
             {
                 propStart[0] = propID;
                 propStart[1] = plen;
@@ -254,12 +258,12 @@ namespace bralaVo
             {
                 propStart[0] = propID;
                 propStart[1] = 104;
-                propStart[2] = plen;
-                payload = byteUtils.appendArray(payload, propStart, 3);
+                payload = byteUtils.appendArray(payload, propStart, 2);
+                payload = byteUtils.appendArray(payload, BitConverter.GetBytes(v.Length), 4);
             }
                 // first append the property ID and length, in their own packet
             
-            payload = byteUtils.appendArray(payload, v, plen);  
+            payload = byteUtils.appendArray(payload, v, v.Length);  
         }
 
 

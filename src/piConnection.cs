@@ -229,11 +229,13 @@ namespace bralaVo
                 lb.Items.Add("Bluetooth");
                 if (!value.Equals("unknown")) lb.SelectedItem = value;
                 _editorService.DropDownControl(lb);
+                string selected = (string)lb.SelectedItem;
+                lb.Dispose();
 
-                if (lb.SelectedItem == null)
+                if (selected == null)
                     return value;
                 else
-                    return piConnection.fromName((string)lb.SelectedItem);
+                    return piConnection.fromName(selected);
             }
             return value;
         }

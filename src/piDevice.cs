@@ -1249,9 +1249,12 @@ namespace bralaVo
 
                         xn = xd.DocumentElement;
 
-                        // bool.Parse accepts only "True" or "False", case-insensitive, with
-                        // surrounding whitespace allowed; any other text throws.
-                        noImageUpdate = bool.Parse(xn[ITEM_NO_IMAGE_UPDATE].InnerText);
+                        // bool.TryParse accepts only "True" or "False", case-insensitive, with
+                        // surrounding whitespace allowed; a missing item or any other text keeps
+                        // the previous value.
+                        bool noUpdate;
+                        if (xn[ITEM_NO_IMAGE_UPDATE] != null && bool.TryParse(xn[ITEM_NO_IMAGE_UPDATE].InnerText, out noUpdate))
+                            noImageUpdate = noUpdate;
                     }
 
                     break;
@@ -1290,15 +1293,13 @@ namespace bralaVo
 
                     _xn = _xd.DocumentElement["ID"];
 
-                    int testID = 0;
+                    ushort testID = 0;
 
-                    // Only numeric IDs change the pre-run state; the value is parsed again as
-                    // UInt16, so a number outside 0 to 65535 throws.
-                    if (Int32.TryParse(_xn.InnerText, out testID))
+                    // Only IDs from 0 to 65535 change the pre-run state, of the device that
+                    // received the message.
+                    if (UInt16.TryParse(_xn.InnerText, out testID))
                     {
-                        // This writes to the static currentDevice, the device most recently
-                        // started, and not necessarily the one that received the message.
-                        currentDevice.preRunMode = (int)System.UInt16.Parse(_xn.InnerText);
+                        preRunMode = testID;
                     }
                     break;
                     

@@ -107,6 +107,12 @@ namespace bralaVo
                                     ((uint)rbuf.buffer[m_offset + 7] << 16) |
                                     ((uint)rbuf.buffer[m_offset + 8] << 8) |
                                     (uint)rbuf.buffer[m_offset + 9];
+                    // no frame is longer than the read buffer: a stray header byte, burn it off
+                    if (messageLength > MAX_BUFF)
+                    {
+                        mode = (int)MODE.SEARCHING;
+                        rbuf.readBytes(1);
+                    }
                 }
                 else
                     rbuf.readBytes(1); // Burn off a byte

@@ -174,8 +174,8 @@ namespace Gateway.Tests
             byte[] bad = save("bad.txt", "x");
             bad[14]++;
             byte[] split = save("split.txt", "in two parts");
-            // noise, a frame whose sum is wrong, then a frame in two writes
-            device.Write(join(new byte[] { 7, 1, 0 }, bad, split.Take(15).ToArray()), 0, 3 + bad.Length + 15);
+            // noise (a header byte with a length no frame has), a frame whose sum is wrong, then a frame in two writes
+            device.Write(join(new byte[] { 7, 1, 0, 0, 0, 0, 0x7F, 0xFF, 0xFF, 0xFF }, bad, split.Take(15).ToArray()), 0, 10 + bad.Length + 15);
             Thread.Sleep(300);
             device.Write(split, 15, split.Length - 15);
 
@@ -190,6 +190,8 @@ namespace Gateway.Tests
             pcm.addProperty(3, "device one");
             pcm.addProperty(33, (ushort)513);
             pcm.addProperty(22, new string('z', 300).Substring(0, 251));
+            pcm.addProperty(23, new string('h', 104));
+            pcm.addProperty(24, new string('l', 300));
             byte[] good = pcm.data;
             byte[] bad = (byte[])good.Clone();
             bad[bad.Length - 6] ^= 0x40;
@@ -205,6 +207,9 @@ namespace Gateway.Tests
             Assert.Equal("device one", got.getPropertyString(3));
             Assert.Equal((ushort)513, got.getPropertyUInt16(33));
             Assert.Equal(251, got.getProperty(22).Length);
+            Assert.Equal(104, got.getProperty(23).Length);
+            Assert.Equal(300, got.getProperty(24).Length);
+            Assert.Equal(System.Drawing.Point.Empty, got.getPropertyPoint(25));
             Assert.Equal(good, got.data);
 
             // piSocket's view of the same buffer: bytes read are gone
