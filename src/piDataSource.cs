@@ -264,11 +264,13 @@ namespace bralaVo
 
                 if (value != null) lb.SelectedItem = value;
                 _editorService.DropDownControl(lb);
+                object selected = lb.SelectedItem;
+                lb.Dispose();
 
-                if (lb.SelectedItem == null)
+                if (selected == null)
                     return value;
                 else
-                    return lb.SelectedItem.Equals(piDataSource.DATA_SOURCE_TCPIP) ? (piDataSource)new piDataSourceTCPIP() : new piDataSourceCacheDirectory();
+                    return selected.Equals(piDataSource.DATA_SOURCE_TCPIP) ? (piDataSource)new piDataSourceTCPIP() : new piDataSourceCacheDirectory();
 
             }
             return value;

@@ -25,8 +25,8 @@ namespace bralaVo
         private enum inputModeType { MONITERING = 1, WAIT_FOR_STABLE = 2, BATCH_WAIT_START = 3 };
         piCacheFiles outputFiles = null;
         /// <summary>
-        /// WAIT_PENDING and WAIT_FOR_DELETE are only entered from inside the switch, and nothing in
-        /// this class sets SEND_OBJECT back to another mode.
+        /// SEND_OBJECT, WAIT_PENDING and WAIT_FOR_DELETE are only entered from inside the switch;
+        /// SEND_OBJECT moves on to WAIT_PENDING on the next poll.
         /// </summary>
         private enum outputModeType { MONITERING = 1, SEND_OBJECT = 2, WAIT_PENDING = 3, WAIT_FOR_DELETE = 4 };
 
@@ -321,9 +321,9 @@ namespace bralaVo
                 log.addDebug("createInputBatch() - .id: " + fnFixed);
                 Boolean newBatch = true ;
                 string myfn;
-                // The start index skips the directory and its separator. The end cut drops 4 more
-                // characters than the ".id" already removed, so "C:\d\ab1234.id" gives "ab".
-                myfn = fnFixed.Substring(cacheDirectory.Length+1, fnFixed.Length-cacheDirectory.Length-5);
+                // The start index skips the directory and its separator, and the ".id" is already
+                // removed, so "C:\d\ab1234.id" gives "ab1234".
+                myfn = fnFixed.Substring(cacheDirectory.Length+1, fnFixed.Length-cacheDirectory.Length-1);
                 log.addDebug("createInputBatch() - searching " + myfn);
 
                 foreach (string infn in fNames)
@@ -336,9 +336,9 @@ namespace bralaVo
                         log.addDebug("createInputBatch() - There is another entry in list: " + infn);
                     }
                 }
-                // The prefix search removes 4 more characters. If the stem is shorter than that,
-                // Remove throws ArgumentOutOfRangeException.
-                string[] infilenames = Directory.GetFiles(cacheDirectory, myfn.Remove(myfn.Length -4,4)+"*");
+                // The prefix search drops the stem's last 4 characters; a shorter stem searches
+                // every file.
+                string[] infilenames = Directory.GetFiles(cacheDirectory, myfn.Remove(Math.Max(myfn.Length -4, 0))+"*");
 
                 foreach (string infn in infilenames)
                 {
@@ -464,7 +464,7 @@ namespace bralaVo
                         outputMode = (int)outputModeType.WAIT_PENDING;
                         log.addDebug("State = WAIT_PENDING");
                     }
-                    else
+                    else if (Utilities.getElapsedMilliseconds(dtPendingLast, DateTime.Now) > PENDING_TIMEOUT_MS)
                         dtPendingLast = DateTime.Now;
                     break;
             }

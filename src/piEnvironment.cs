@@ -206,7 +206,7 @@ namespace bralaVo {
         }
 
         public const string ITEM_CHECK_FREQUENCY = "checkFrequency";
-        int _checkFrequency;
+        int _checkFrequency = 250;
 
         //-------------------------
         [Category("Cache Directories"),
@@ -354,21 +354,22 @@ namespace bralaVo {
 
             bool success = false;
 
-            // When rows already exist, the first row's check frequency and gateway id are pushed
-            // to localSQLite. The cast to int throws if that column is not an Int32.
+            // When rows already exist, this environment's check frequency and gateway id are
+            // pushed to localSQLite.
             if (recordset.Rows.Count > 0) {
 
-                int checkFrequency = (int)recordset.Rows[0]["checkfrequency"];
+                int checkFrequency = this.checkFrequency;
                 bralaVo.piLibrary.localSQLite.setCheckFrequency(checkFrequency);
 
-                String gatewayid = recordset.Rows[0]["gatewayid"].ToString();
+                String gatewayid = gatewayID.ToString();
                 bralaVo.piLibrary.localSQLite.setGatewayId(gatewayid);
 
             }
             else {
 
                 // With no rows, an in-memory table is built holding one row: this gateway id with
-                // a check frequency of 250, which Save() then writes through the branch above.
+                // a check frequency of 250; Save() then writes this environment's values through
+                // the branch above.
                 recordset = new DataTable("environment");
 
                 // Order: DOCTYPE (optional), XML Declaration, root element...
@@ -407,8 +408,8 @@ namespace bralaVo {
                 bralaVo.piLibrary.localSQLite.
                 getRecordSet("select * from environment");
 
-            // Only the first row is read; the break leaves the loop after it. A non-string or
-            // badly formed gatewayID throws.
+            // Only the first row is read (its gateway id and check frequency); the break leaves
+            // the loop after it. A non-string or badly formed gatewayID throws.
             IEnumerator e = recordset.Rows.GetEnumerator();
             while (e.MoveNext())
             {
@@ -416,10 +417,11 @@ namespace bralaVo {
 
                 // local data (not critical survival data, just computer environment variables)
                 gatewayID = new Guid((string)dr["gatewayID"]);
+                checkFrequency = (int)dr["checkfrequency"];
                 break;
             }
-            // Load always returns false, whether or not a row was found.
-            ok = false;
+            // true when the row was found
+            ok = recordset.Rows.Count > 0;
 
             return ok;
         }

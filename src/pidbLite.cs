@@ -247,8 +247,6 @@ namespace bralaVo
         {
             lock (lockDB)
             {
-                SQLiteConnection conn;
-
                 if (!File.Exists(filename))
                 {
                     // With no file present, create() makes an empty database.
@@ -257,12 +255,11 @@ namespace bralaVo
 
                 try
                 {
-                    conn = new SQLiteConnection(this.connectString);
+                    // Everything runs through the shared mConn, opened here as addDBs and
+                    // removeTable leave it closed. The table is dropped, as it is created again
+                    // below.
+                    open();
 
-                    conn.Open();
-
-                    // Runs through the shared mConn, not the local conn opened just above. The
-                    // table is dropped, as it is created again below.
                     query("drop table if exists " + table);
 
                     if (dt_currentData == null)
@@ -467,12 +464,12 @@ namespace bralaVo
                     continue;
                 }
 
-                sql += c.ColumnName + "=?,";
+                sql += c.ColumnName + "=? and ";
             }
 
-            // Drops the trailing comma. If no column matched, it drops the final space of " where
-            // " instead.
-            sql = sql.Substring(0, sql.Length - 1);
+            // Drops the trailing " and ". If no column matched, it drops the final space of
+            // " where " instead.
+            sql = sql.Substring(0, sql.Length - (sql.EndsWith(" and ") ? 5 : 1));
 
             // Only cached rows with devID > 0 are sent to the lookup.
             var rows = dt_currentData.Select("devID>0");
@@ -542,9 +539,9 @@ namespace bralaVo
 
                 return true;
             }
-            catch
+            catch (Exception err)
             {
-                ;
+                logger().error(table + " removeTable: " + err.Message);
             }
             finally
             {

@@ -34,10 +34,11 @@ public class CacheDirectoryTests : IDisposable
     public void StableBatchIsHandedOnOldestFirstDeletedOnAcceptAndBackToMonitoringOnPending()
     {
         string cache = Directory.CreateDirectory(Path.Combine(dir, "cache")).FullName;
-        // the older file sorts last by name: the order must come from creation time
+        // the older file sorts last by name: the order must come from creation time; a stem of
+        // seven characters is searched by its first three
         File.WriteAllText(Path.Combine(cache, "zulu_run_0002.id"), "{\"n\":1}");
         Thread.Sleep(50);
-        File.WriteAllText(Path.Combine(cache, "alfa_run_0001.id"), "{\"n\":2}");
+        File.WriteAllText(Path.Combine(cache, "alf0001.id"), "{\"n\":2}");
         piDataSourceCacheDirectory s = source(cache);
         s.journaling = piDataSource.journalingType.ALL;
         s.journalPath = Path.Combine(dir, "journal.txt");
@@ -52,8 +53,8 @@ public class CacheDirectoryTests : IDisposable
 
         answer = piDataSource.acceptResultType.PENDING;
         s.checkInput("test");
-        Assert.Equal(new[] { "zulu_run_0002={\"n\":1}", "alfa_run_0001={\"n\":2}" }, handed);
-        Assert.True(File.Exists(Path.Combine(cache, "alfa_run_0001.id")));
+        Assert.Equal(new[] { "zulu_run_0002={\"n\":1}", "alf0001={\"n\":2}" }, handed);
+        Assert.True(File.Exists(Path.Combine(cache, "alf0001.id")));
 
         // back to monitoring: the pending file waits for a stable batch again before it is retried
         answer = piDataSource.acceptResultType.ACCEPTED;
@@ -62,7 +63,7 @@ public class CacheDirectoryTests : IDisposable
         Assert.Equal(2, handed.Count);
         s.checkInput("test");
         Assert.Equal(3, handed.Count);
-        Assert.Equal("alfa_run_0001={\"n\":2}", handed[2]);
+        Assert.Equal("alf0001={\"n\":2}", handed[2]);
         Assert.Empty(Directory.GetFiles(cache, "*.id"));
         Assert.Equal(3, File.ReadAllLines(s.journalPath).Length);
     }
@@ -145,6 +146,9 @@ public class CacheDirectoryTests : IDisposable
         Assert.False(output.resultsExist());
         s.checkOutput("test");
         Assert.True(File.Exists(Path.Combine(output.directory, "beta_batch_0002.id")));
+        // the pending copy stays locked and another result comes: it is read once the wait times out
+        File.WriteAllText(Path.Combine(output.directory, "r2.result"), "2");
+        Assert.True(SpinWait.SpinUntil(() => { s.checkOutput("test"); Thread.Sleep(500); return s.pendingResult == 2; }, 15000));
         File.Delete(Path.Combine(output.directory, "alpha_batch_0001.pending"));
         s.checkOutput("test");
         s.checkOutput("test");

@@ -83,9 +83,12 @@ namespace Gateway.Tests
             Assert.Equal(id, next.gatewayID);
             Assert.Equal(250, (int)next.recordset.Rows[0]["checkfrequency"]);
 
-            // saving a loaded row updates it rather than adding another
-            next.recordset.Rows[0]["checkfrequency"] = 500;
+            // saving a loaded row updates it, with the grid's edit, rather than adding another
+            next.checkFrequency = 500;
             next.Save();
+            piEnvironment third = new piEnvironment();
+            third.Load();
+            Assert.Equal(500, third.checkFrequency);
             DataTable rows = bralaVo.bralaVo.piLibrary.localSQLite.getRecordSet("select * from environment");
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal(500, rows.Rows[0]["checkfrequency"]);
@@ -156,7 +159,8 @@ namespace Gateway.Tests
             Assert.Equal("1=55.23;2=it's", db.execute("select data from " + pisys.table_current + " where rowid = 1"));
             Assert.Equal(1L, db.execute("select count(distinct datetime) from " + pisys.table_current));
 
-            // mirrored twice: the second run rebuilds the table
+            // mirrored twice, first with the connection closed as addDBs leaves it: the second run rebuilds the table
+            db.close();
             db.updateDataTable("t_mirror");
             db.updateDataTable("t_mirror");
             Assert.Equal(2, count(db, "t_mirror"));
