@@ -181,7 +181,7 @@ namespace bralaVo
         public gwTranslatorDelimited() 
             : base()
         {
-            delimiter = new BindingList<string>();
+            delimiter = null;   // the setter makes the default list, PI_DELIMITER
         }
     }
     public class gwTranslatorFixed : gwTranslator
@@ -268,6 +268,17 @@ namespace bralaVo
             }
         }
         #endregion Overridden Toxml And FromXML Methods
+        #region Other Functions
+        public override string getToken(string data)
+        {
+            // the itemLength characters from the start index, or what the line has of them
+            if (data.Length > _index)
+            {
+                return data.Substring(_index, Math.Min(_itemLength, data.Length - _index));
+            }
+            return "";
+        }
+        #endregion
         #region Constructor and Destructor
         public gwTranslatorFixed() 
             : base()

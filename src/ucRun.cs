@@ -383,7 +383,7 @@ namespace bralaVo
                 string filename;
 
                 //start for version 2.2 
-                Regex r = new Regex("^s*$");
+                Regex r = new Regex(@"^\s*$");
                 if (s == null)
                     s = "";
                 if (r.Match(s).Success == true)

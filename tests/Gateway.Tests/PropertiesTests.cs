@@ -199,7 +199,6 @@ namespace Gateway.Tests
         public void TranslatorsReadBackTheirXmlAndCutTokens()
         {
             gwTranslatorDelimited td = new gwTranslatorDelimited { name = "d", index = 2 };
-            td.delimiter.Add("#pi#");
             td.delimiter.Add("|");
             gwTranslatorDelimited tdBack = new gwTranslatorDelimited();
             tdBack.fromXML(toXML((xd, root) => td.toXML(ref xd, ref root)).ParentNode);
@@ -213,6 +212,7 @@ namespace Gateway.Tests
             tfBack.fromXML(toXML((xd, root) => tf.toXML(ref xd, ref root)).ParentNode);
             Assert.Equal(3, tfBack.index);
             Assert.Equal(4, tfBack.itemLength);
+            Assert.Equal("defg", tfBack.getToken("abcdefghij"));
         }
 
         [Fact]
