@@ -172,7 +172,7 @@ namespace bralaVo
                     {
                         foreach (FileInfo fi in fiTempsByName)
                         {
-                            if ((DateTime.Now - fi.CreationTime).Minutes > 3)
+                            if ((DateTime.Now - fi.CreationTime).TotalMinutes > 3)
                             {
                                 fi.Delete();
                                 success = 3;
@@ -202,6 +202,7 @@ namespace bralaVo
             }
             catch (Exception ex)
             {
+                Gateway.debugError("getOldestFilename " + dir + ": " + ex.Message);
             }
             finally
             {
@@ -368,6 +369,7 @@ namespace bralaVo
                 }
                 catch (Exception ex)
                 {
+                    Gateway.debugError("addToList " + s + ": " + ex.Message);
                 }
             }
             else

@@ -165,6 +165,13 @@ namespace Gateway.Tests
 
             button(run, "tsData", "tsbDataDirection").PerformClick();
             Assert.All(last.Rows.Cast<DataRow>(), r => Assert.Equal("fromLIS", r["Direction"]));
+
+            // with a nameless sync file oldest, sync files an hour old are stale and deleted
+            writeOut("out.sync..txt", "");
+            foreach (string f in Directory.GetFiles(App.OUTPUT_DIR))
+                File.SetLastWriteTime(f, DateTime.Now.AddMinutes(f.Contains("..") ? -63 : -62));
+            run.addToList("");
+            Assert.Empty(Directory.GetFiles(App.OUTPUT_DIR));
         }
 
         [Fact]
