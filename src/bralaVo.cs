@@ -20,17 +20,6 @@ namespace bralaVo
         LOAD_DEVICE_ADD
     }
 
-    public static class OPExtensions
-    {
-        /// <summary>
-        /// The screen op itself, as a request to switch it on.
-        /// </summary>
-        public static OP On(this OP op)
-        {
-            return op;
-        }
-    }
-
     /// <summary>
     /// States that dbConnectionState reports for the device link.
     /// </summary>

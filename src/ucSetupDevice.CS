@@ -172,7 +172,7 @@ namespace bralaVo
 
             if (e.ChangedItem.Label == "Show Properties")
             {
-                bralaVo.sendToScreen(OP.SCREEN_PROPERTIES.On());
+                bralaVo.sendToScreen(OP.SCREEN_PROPERTIES);
             }
             
             pgDevice.Refresh();
@@ -272,7 +272,7 @@ namespace bralaVo
 
         private void pgDevice_Click(object sender, EventArgs e)
         {
-            bralaVo.sendToScreen(OP.SCREEN_PROPERTIES.On());
+            bralaVo.sendToScreen(OP.SCREEN_PROPERTIES);
         }
 
         protected override void Dispose(bool disposing)

@@ -28,7 +28,7 @@ namespace bralaVo
         {
             if (e.ChangedItem.Label == "Show Properties")
             {
-                bralaVo.sendToScreen(OP.SCREEN_PROPERTIES.On());
+                bralaVo.sendToScreen(OP.SCREEN_PROPERTIES);
             }
 
             if (e.ChangedItem.Label == "Show Properties on Start")
