@@ -121,7 +121,7 @@ namespace bralaVo
             if (mode == (int)MODE.FOUND_HEADER)
             {
                 // Do we have enough for the whole  command?
-                if ((long)rbuf.size >= 24L + messageLength)
+                if (rbuf.size >= piComMessage.cmdFrameLength + messageLength)
                 {                   
                     // Grab our membership and calc the sums
                     byte[] members = new byte[messageLength];                    
@@ -133,11 +133,10 @@ namespace bralaVo
                         // Grab the membership
                         Array.Copy(rbuf.buffer, m_offset + rbuf.INDEX_MEMBERS, members, 0, messageLength);
                         // grab the sums
-                         uint sum4 =  ((uint)rbuf.buffer[m_offset + rbuf.INDEX_SUM] << 24) |
+                        sum =  ((uint)rbuf.buffer[m_offset + rbuf.INDEX_SUM] << 24) |
                                        ((uint)rbuf.buffer[m_offset + rbuf.INDEX_SUM + 1] << 16) |
                                        ((uint)rbuf.buffer[m_offset + rbuf.INDEX_SUM + 2] << 8) |
                                        (uint)rbuf.buffer[m_offset + rbuf.INDEX_SUM + 3];
-                        sum = sum4;
                         xor32 = ((uint)rbuf.buffer[m_offset + rbuf.INDEX_XOR] << 24) |
                                     ((uint)rbuf.buffer[m_offset + rbuf.INDEX_XOR + 1] << 16) |
                                     ((uint)rbuf.buffer[m_offset + rbuf.INDEX_XOR + 2] << 8) |
@@ -157,14 +156,14 @@ namespace bralaVo
                     {
                         // They match, grab this guy up and stuff him in the queue
                         mode = (int)MODE.SEARCHING;
-                        byte[] big = new byte[messageLength + 24];
+                        byte[] frame = new byte[messageLength + piComMessage.cmdFrameLength];
                         lock (rbuf.lockBuffer)
                         {
                             m_offset = rbuf.readOff;
-                            Array.Copy(rbuf.buffer, m_offset, big, 0, messageLength + 24);
-                            rbuf.readBytes(messageLength + (uint)24);
+                            Array.Copy(rbuf.buffer, m_offset, frame, 0, messageLength + piComMessage.cmdFrameLength);
+                            rbuf.readBytes(messageLength + piComMessage.cmdFrameLength);
                         }
-                        piComMessage cmd = new piComMessage((int)(messageLength + 24), big);
+                        piComMessage cmd = new piComMessage((int)(messageLength + piComMessage.cmdFrameLength), frame);
 
                         if (cmd.getMessageType() == (int)piComMessage.Ids.ID_SAVE_REQUEST)
                         {
@@ -251,10 +250,10 @@ namespace bralaVo
                                 if (send != null)
                                 {
                                     // Make our output buffer
-                                    byte[] outData = new byte[24 + send.getMessageLength()];
+                                    byte[] outData = new byte[piComMessage.cmdFrameLength + send.getMessageLength()];
 
                                     // stuff in the header bits
-                                    outData[0] = (byte)(Char)piComMessage.cmdHeader; // header
+                                    outData[0] = piComMessage.cmdHeader; // header
                                     outData[1] = (byte)'F';    // testing
                                     outData[2] = (byte)'E';    // testing
                                     outData[3] = (byte)'T';    // testing
@@ -264,7 +263,7 @@ namespace bralaVo
                                     outData[7] = (byte)((send.getMessageLength() >> 16) & 0xFF);
                                     outData[8] = (byte)((send.getMessageLength() >> 8) & 0xFF);
                                     outData[9] = (byte)(send.getMessageLength() & 0xFF);
-                                    outData[10] = send.getMessageType();                                    
+                                    outData[piComMessage.cmdTypeOffs] = send.getMessageType();                                    
                                     // the sum and xor of the members, which extractReadCommand checks
                                     byte[] members = send.toByteArray();
                                     uint sum = 0, xor32 = 0;
@@ -276,13 +275,13 @@ namespace bralaVo
                                     }
                                     outData[19] = 0x00;
                                     // Stuff in the Members
-                                    Array.Copy(members, 0, outData, 20, members.Length);
+                                    Array.Copy(members, 0, outData, piComMessage.cmdMembersOffs, members.Length);
 
                                     // Stuff in the ending 
-                                    outData[20 + members.Length + 0] = 0x03; // testing
-                                    outData[20 + members.Length + 1] = 0x04; // testing
-                                    outData[20 + members.Length + 2] = 0x02; // testing
-                                    outData[20 + members.Length + 3] = 0x00;
+                                    outData[piComMessage.cmdMembersOffs + members.Length + 0] = 0x03; // testing
+                                    outData[piComMessage.cmdMembersOffs + members.Length + 1] = 0x04; // testing
+                                    outData[piComMessage.cmdMembersOffs + members.Length + 2] = 0x02; // testing
+                                    outData[piComMessage.cmdMembersOffs + members.Length + 3] = 0x00;
 
                                     // Send it on
                                     outBuff = outData;
