@@ -380,9 +380,9 @@ namespace bralaVo
             {
                 byte[] data = value;
                 _type = BitConverter.ToUInt16(data, mTypeOffs);
-                int convertL = BitConverter.ToInt32(data, mPayloadLengthOffs);
+                int typeAndPayloadLength = BitConverter.ToInt32(data, mPayloadLengthOffs);
 
-                payload = new byte[convertL - mTypeLength];
+                payload = new byte[typeAndPayloadLength - mTypeLength];
                 for (int i = 0; i < payload.Length; i++) payload[i] = data[i + mPayloadOffs];
             }
         }
@@ -462,7 +462,7 @@ namespace bralaVo
                         switch (mode)
                         {
                             case CFM_MODE.PREAMBLE_START:
-                                if (startp < endp && (Char)(*startp) == mPreamble[0])
+                                if (startp < endp && *startp == mPreamble[0])
                                 {
                                     lastp = startp;
                                     preambleOffs = 1;
@@ -479,7 +479,7 @@ namespace bralaVo
                                 }
                                 break;
                             case CFM_MODE.PREAMBLE:
-                                if (startp < endp && (Char)(*startp) == mPreamble[preambleOffs])
+                                if (startp < endp && *startp == mPreamble[preambleOffs])
                                 {
                                     startp++;
                                     if (++preambleOffs == mPreambleLength)
@@ -537,9 +537,7 @@ namespace bralaVo
 
                                     payloadChecksumi = BitConverter.ToInt32(cs, 0);
 
-                                    int rpcmPayloadChecksum = rpcm.getPayloadChecksum();
-
-                                    if (rpcmPayloadChecksum == payloadChecksumi)
+                                    if (rpcm.getPayloadChecksum() == payloadChecksumi)
                                     {
                                         return rpcm;
                                     }

@@ -172,7 +172,6 @@ namespace bralaVo
         /// <returns></returns>
         private static DeviceInfoData[] GetDeviceInfoData(SafeDeviceInfoSetHandle handle)
         {
-            DeviceInfoData[] data;
             DeviceInfoData did = new DeviceInfoData();
             did.Size = Marshal.SizeOf(did);
 
@@ -183,9 +182,7 @@ namespace bralaVo
                 devInfoList.Add(did);
                 i++;
             }
-            data = devInfoList.ToArray();
-
-            return data;
+            return devInfoList.ToArray();
         }
         /// <summary>
         /// helper method to return the an index to the DeviceInfoData[] array for the device information list
@@ -214,7 +211,7 @@ namespace bralaVo
                 try
                 {
                     if (NativeMethods.SetupDiGetDeviceInstanceId(handle, ref diData[i],
-                        diInstanceId, (Int32)diInstanceId.Capacity, ref needed))
+                        diInstanceId, diInstanceId.Capacity, ref needed))
                     {
                         if (diInstanceId.ToString() == instanceId)
                             return i;
