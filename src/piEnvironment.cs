@@ -352,17 +352,13 @@ namespace bralaVo {
         /// </summary>
         public bool Save(){
 
-            bool success = false;
-
             // When rows already exist, this environment's check frequency and gateway id are
             // pushed to localSQLite.
             if (recordset.Rows.Count > 0) {
 
-                int checkFrequency = this.checkFrequency;
                 bralaVo.piLibrary.localSQLite.setCheckFrequency(checkFrequency);
 
-                String gatewayid = gatewayID.ToString();
-                bralaVo.piLibrary.localSQLite.setGatewayId(gatewayid);
+                bralaVo.piLibrary.localSQLite.setGatewayId(gatewayID.ToString());
 
             }
             else {
@@ -374,20 +370,20 @@ namespace bralaVo {
 
                 // Order: DOCTYPE (optional), XML Declaration, root element...
                 XmlDocument xmlDoc = new XmlDocument();
-                XmlNode document = xmlDoc.CreateXmlDeclaration("1.0", System.Text.Encoding.Default.ToString(), null);
+                XmlNode declaration = xmlDoc.CreateXmlDeclaration("1.0", System.Text.Encoding.Default.ToString(), null);
                 XmlNode gatewayXNode = xmlDoc.CreateElement("gatewayID");
                 gatewayXNode.InnerText = gatewayID.ToString();
 
-                xmlDoc.AppendChild(document);
+                xmlDoc.AppendChild(declaration);
                 xmlDoc.AppendChild(gatewayXNode);
 
                 DataColumn idColm = new DataColumn("gatewayid");
                 idColm.DataType = System.Type.GetType("System.String");
                 recordset.Columns.Add(idColm);
 
-                DataColumn fileextColm = new DataColumn("checkfrequency");
-                fileextColm.DataType = System.Type.GetType("System.Int32");
-                recordset.Columns.Add(fileextColm);
+                DataColumn checkFrequencyColm = new DataColumn("checkfrequency");
+                checkFrequencyColm.DataType = System.Type.GetType("System.Int32");
+                recordset.Columns.Add(checkFrequencyColm);
 
                 DataRow newGateWay = recordset.NewRow();
                 newGateWay["checkfrequency"] = 250;
@@ -398,12 +394,11 @@ namespace bralaVo {
             }
 
             // Returns false on every path.
-            return success;
+            return false;
         }
 
         //------------
         public bool Load() {
-            bool ok = true;
             recordset =
                 bralaVo.piLibrary.localSQLite.
                 getRecordSet("select * from environment");
@@ -421,9 +416,7 @@ namespace bralaVo {
                 break;
             }
             // true when the row was found
-            ok = recordset.Rows.Count > 0;
-
-            return ok;
+            return recordset.Rows.Count > 0;
         }
 
         //--------

@@ -83,8 +83,7 @@ namespace bralaVo {
             // discards PATH_DEVICES.
             String path = Path.Combine(PATH_DEVICES, id);
 
-            string xd_toWeb = Path.Combine(path, CACHE_SYNC);
-            return xd_toWeb;
+            return Path.Combine(path, CACHE_SYNC);
         }
 
         //-----------------------------
@@ -92,8 +91,7 @@ namespace bralaVo {
 
             String path = Path.Combine(PATH_DEVICES, id);
 
-            string xd_toWeb = Path.Combine(path, CACHE_ERROR);
-            return xd_toWeb;
+            return Path.Combine(path, CACHE_ERROR);
         }
 
 

@@ -455,7 +455,6 @@ namespace bralaVo
             // This query is built with ? placeholders and run per cached row through mDB.docmd2db.
             string sql = "select " + string.Join(",", pickList.ToArray()) +
                 " from t_" + itemName + " where ";
-            DataTable dt;
 
             foreach (DataColumn c in dt_currentData.Columns)
             {
@@ -478,7 +477,7 @@ namespace bralaVo
             {
                 DataRow row = dr;
 
-                dt = mDB.docmd2db(sql, ref row);
+                mDB.docmd2db(sql, ref row);
             }
 
             // When the built text contains "not", the join gets "where 1=0", so it yields no rows.
