@@ -108,23 +108,23 @@ namespace bralaVo
         /// </summary>
         public XmlNode AddItem(ref XmlDocument xd, ref XmlNode xnMain, String item, Color value)
         {
-            XmlNode xnFont = xd.CreateNode(XmlNodeType.Element, item, "");
+            XmlNode xnColor = xd.CreateNode(XmlNodeType.Element, item, "");
 
             XmlAttribute xa = xd.CreateAttribute("A");
             xa.Value = value.A.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
             xa = xd.CreateAttribute("R");
             xa.Value = value.R.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
             xa = xd.CreateAttribute("G");
             xa.Value = value.G.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
             xa = xd.CreateAttribute("B");
             xa.Value = value.B.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
 
-            xnMain.AppendChild(xnFont);
-            return xnFont;
+            xnMain.AppendChild(xnColor);
+            return xnColor;
         }
         /// <summary>
         /// Size uses the current culture's number format, so a file written under one culture may
@@ -164,14 +164,14 @@ namespace bralaVo
         /// </summary>
         public virtual void ToXML(ref XmlDocument xd, ref XmlNode xnMain)
         {
-            XmlNode xn = this.AddItem(ref xd, ref xnMain, "Name", Name);
+            XmlNode xn = this.AddItem(ref xd, ref xnMain, ITEM_NAME, Name);
         }
 
         public virtual void FromXML(XmlNode pxn)
         {
             if (pxn == null)
                 return;
-            XmlNode xn = pxn.SelectSingleNode("Name");
+            XmlNode xn = pxn.SelectSingleNode(ITEM_NAME);
             if (xn != null)
                 Name = xn.InnerText;
         }

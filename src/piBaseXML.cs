@@ -65,23 +65,23 @@ namespace bralaVo
         /// </summary>
         public XmlNode addItem(ref XmlDocument xd, ref XmlNode xnMain, String item, Color value)
         {
-            XmlNode xnFont = xd.CreateNode(XmlNodeType.Element, item, "");
+            XmlNode xnColor = xd.CreateNode(XmlNodeType.Element, item, "");
 
             XmlAttribute xa = xd.CreateAttribute("A");
             xa.Value = value.A.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
             xa = xd.CreateAttribute("R");
             xa.Value = value.R.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
             xa = xd.CreateAttribute("G");
             xa.Value = value.G.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
             xa = xd.CreateAttribute("B");
             xa.Value = value.B.ToString();
-            xnFont.Attributes.Append(xa);
+            xnColor.Attributes.Append(xa);
 
-            xnMain.AppendChild(xnFont);
-            return xnFont;
+            xnMain.AppendChild(xnColor);
+            return xnColor;
         }
         /// <summary>
         /// Size is written in the current culture's number format; Style and Unit as integer enum

@@ -75,11 +75,11 @@ namespace bralaVo {
 
             // ITEM_FILE_EXT_FILTER comes from the base class; FromXML reads only elements with
             // this name.
-            XmlNode xnDistance = xd.CreateElement(ITEM_FILE_EXT_FILTER);
+            XmlNode xnFilter = xd.CreateElement(ITEM_FILE_EXT_FILTER);
 
-            xnDistance.appendChild(ref xd, ITEM_FILE_TYPE, fType);
+            xnFilter.appendChild(ref xd, ITEM_FILE_TYPE, fType);
 
-            xnMain.AppendChild(xnDistance);
+            xnMain.AppendChild(xnFilter);
         }
 
         //----------
