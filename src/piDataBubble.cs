@@ -37,7 +37,7 @@ namespace bralaVo
             items = new List<piDataBubbleItem>();
             if (b == null) return;
 
-            int limit = Math.Min((int)length, b.Length);
+            int limit = Math.Min(length, b.Length);
             int byteOffs = 2;
             while (byteOffs < limit)
             {

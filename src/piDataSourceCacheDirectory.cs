@@ -250,8 +250,8 @@ namespace bralaVo
                             action = (journaling == journalingType.ACCEPTED) ? (int)journalActionType.accepted : (int)journalActionType.all;
                         Utilities.journal(journalPath, id, data, ref log, action == (int)journalActionType.accepted);
                     }
-                    // When no package comes back, 2 is passed as the accept result.
-                    handleFileAccept((pkg != null) ? pkg.generalResult : 2);
+                    // When no package comes back, PENDING is passed as the accept result.
+                    handleFileAccept((pkg != null) ? pkg.generalResult : acceptResultType.PENDING);
                     if(pkg != null && string.IsNullOrEmpty(pkg.error))
                         generateOutput(pkg);
                 }

@@ -32,7 +32,7 @@ namespace bralaVo
         /// This must match FORMAT_COMMA_SEPERATED exactly, because formatConverter allows only the
         /// values returned by getAllFormats.
         /// </summary>
-        string _format = "Comma Seperated";
+        string _format = FORMAT_COMMA_SEPERATED;
         [TypeConverter(typeof(formatConverter))]
         [DisplayName("Format")]
         public string format
