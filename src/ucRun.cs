@@ -143,10 +143,10 @@ namespace bralaVo
         public string getOldestSyncFilename(string dir)
         {
             string file = "";
-            long success = 3;
-            while (success == 3)
+            long rescan = 3;
+            while (rescan == 3)
             {
-                success = 0;
+                rescan = 0;
                 DirectoryInfo di = new DirectoryInfo(bralaVo.OUTPUT_DIR);
                 if (di.Exists == false)
                     return file;
@@ -175,7 +175,7 @@ namespace bralaVo
                             if ((DateTime.Now - fi.CreationTime).TotalMinutes > 3)
                             {
                                 fi.Delete();
-                                success = 3;
+                                rescan = 3;
                             }
                         }
                     }
@@ -235,17 +235,17 @@ namespace bralaVo
         {
             // Get the delims from all the lists
             char delim = new char();
-            if (containsChar((char)0x2C, general) == true)
-                delim = (char)0x2C;
-            else if (containsChar((char)0x2C, sequence) == true)
-                delim = (char)0x2C;
-            if (containsChar((char)0x7C, instrument) == true)
-                delim = (char)0x7C;
-            else if (containsChar((char)0x7C, injection) == true)
-                delim = (char)0x7C;
+            if (containsChar(',', general) == true)
+                delim = ',';
+            else if (containsChar(',', sequence) == true)
+                delim = ',';
+            if (containsChar('|', instrument) == true)
+                delim = '|';
+            else if (containsChar('|', injection) == true)
+                delim = '|';
             return delim;
         }
-        public void copyRecordsToSync(string fileName)
+        public void copyRecordsToSync(string guid)
         {
             // Open the instrument and general files, read the content and stuff each of them
             // into both lists, then delete them.  
@@ -254,9 +254,9 @@ namespace bralaVo
             general = new List<string>();
             sequence = new List<string>();
             // Get our info from the general file
-            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.general." + fileName + ".txt"))
+            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.general." + guid + ".txt"))
             {
-                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.general." + fileName + ".txt");
+                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.general." + guid + ".txt");
                 string temp = srTemp.ReadLine();
                 // Now update our lists to the user knows what's going
                 while (temp != null)
@@ -273,9 +273,9 @@ namespace bralaVo
                 return;
             }
             // Get our info from the instrument file
-            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + fileName + ".txt"))
+            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + guid + ".txt"))
             {
-                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + fileName + ".txt");
+                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + guid + ".txt");
                 string temp = srTemp.ReadLine();
                 // Now update our lists to the user knows what's going
                 while (temp != null)
@@ -292,9 +292,9 @@ namespace bralaVo
                 return;
             }
             // Get our info from the sequence file
-            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.sequence." + fileName + ".txt"))
+            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.sequence." + guid + ".txt"))
             {
-                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.sequence." + fileName + ".txt");
+                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.sequence." + guid + ".txt");
                 string temp = srTemp.ReadLine();
                 // Now update our lists to the user knows what's going
                 while (temp != null)
@@ -311,9 +311,9 @@ namespace bralaVo
                 return;
             }
             // Get our info from the injection file
-            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + fileName + ".txt"))
+            if (File.Exists(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + guid + ".txt"))
             {
-                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + fileName + ".txt");
+                StreamReader srTemp = new StreamReader(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + guid + ".txt");
                 string temp = srTemp.ReadLine();
                 // Now update our lists to the user knows what's going
                 while (temp != null)
@@ -332,27 +332,27 @@ namespace bralaVo
             // Get our delimiter from our group
             char delim = getDelim();
             // Copy the out files over to the archive
-            FileInfo fiTemp = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.general." + fileName + ".txt");
-            fiTemp.CopyTo(bralaVo.ARCHIVE_DIR + @"\" + "out.general." + fileName + ".txt");
-            fiTemp = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + fileName + ".txt");
-            fiTemp.CopyTo(bralaVo.ARCHIVE_DIR + @"\" + "out.instrument." + fileName + ".txt");
+            FileInfo fiTemp = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.general." + guid + ".txt");
+            fiTemp.CopyTo(bralaVo.ARCHIVE_DIR + @"\" + "out.general." + guid + ".txt");
+            fiTemp = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + guid + ".txt");
+            fiTemp.CopyTo(bralaVo.ARCHIVE_DIR + @"\" + "out.instrument." + guid + ".txt");
 
             // Move the out files into the input folder, and have the runner fetch them up.
-            FileInfo fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.general." + fileName + ".txt");
-            fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.general." + fileName + ".txt");
-            fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + fileName + ".txt");
-            fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.instrument." + fileName + ".txt");
+            FileInfo fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.general." + guid + ".txt");
+            fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.general." + guid + ".txt");
+            fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.instrument." + guid + ".txt");
+            fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.instrument." + guid + ".txt");
             if (sequence.Count > 0)
             {
-                fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.sequence." + fileName + ".txt");
-                fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.sequence." + fileName + ".txt");
+                fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.sequence." + guid + ".txt");
+                fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.sequence." + guid + ".txt");
             }
             if (injection.Count > 0)
             {
-                fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + fileName + ".txt");
-                fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.injection." + fileName + ".txt");
+                fi = new FileInfo(bralaVo.OUTPUT_DIR + @"\" + "out.injection." + guid + ".txt");
+                fi.MoveTo(bralaVo.INPUT_DIR + @"\" + "in.injection." + guid + ".txt");
             }
-            File.Delete(bralaVo.OUTPUT_DIR + @"\" + "out.sync." + fileName + ".txt");
+            File.Delete(bralaVo.OUTPUT_DIR + @"\" + "out.sync." + guid + ".txt");
         }
         #endregion
 
@@ -489,7 +489,7 @@ namespace bralaVo
                 // Show our stuff only if we have a general record to display
                 if (general.Count > 0)
                 {
-                    initDataView(bralaVo.getTable(general[0].ToString(), instrument));
+                    initDataView(bralaVo.getTable(general[0], instrument));
                 }
                 // Move our general file over to our send directory & delete the file
                 if (File.Exists(bralaVo.INPUT_DIR + @"\" + "in.general." + guid + ".txt"))
@@ -536,7 +536,7 @@ namespace bralaVo
         private void tvInfo_AfterSelect(object sender, TreeViewEventArgs e)
         {
             // Simulate clicking the treeview item/event
-            addToList((string)tvInfo.SelectedNode.Text);
+            addToList(tvInfo.SelectedNode.Text);
         }
         private void pbImage_MouseClick(object sender, MouseEventArgs e)
         {

@@ -490,7 +490,7 @@ namespace bralaVo
         private void tsbtnPreviousPage_ButtonClick(object sender, EventArgs e)
         {
             recordCount = (recordCount < 25) ? (ushort)25 : recordCount;
-            cPage = (cPage > 1) ? (ushort)(--cPage) : (ushort)1;
+            cPage = (cPage > 1) ? --cPage : (ushort)1;
             updateStatus();
             if (reloadMode == RELOAD_IDLE)
             {
