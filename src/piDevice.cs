@@ -1114,7 +1114,7 @@ namespace bralaVo
                     }
                 }
 
-                Thread.Sleep(25);
+                Thread.Sleep(LOOP_TIMEOUT);
 
             } while (!done);
         }

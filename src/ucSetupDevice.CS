@@ -80,7 +80,7 @@ namespace bralaVo
             {
                 TreeNode tn = tvCacheFiles.Nodes.Add(sDir);
 
-                if (tn.Text != "Versions")
+                if (tn.Text != FOLDER_VERSIONS)
                 {
                     tn.ImageIndex = ilSetupDevice.Images.IndexOfKey("dir");
                     tn.SelectedImageIndex = ilSetupDevice.Images.IndexOfKey("dir-open");
@@ -238,8 +238,7 @@ namespace bralaVo
 
         private void ucSetupDevice_VisibleChanged(object sender, EventArgs e)
         {
-            bool bEnabled = Visible;
-            if (bEnabled)
+            if (Visible)
             {
                 tvDevices.Nodes.Clear();
                 ucSetupDevice_Load(this, new EventArgs());
